@@ -1,0 +1,47 @@
+using System;
+using CyviTec.Account.ViewModels;
+using TalraNix.Infrastructure.Interfaces;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace CyviTec.Account.Views
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class LoginPage : ContentPage, IView
+    {
+        public IViewModel ViewModel
+        {
+            get { return (IViewModel)BindingContext; }
+            set { BindingContext = value; }
+        }
+
+        public LoginPage(LoginPageViewModel viewModel)
+	    {
+	        NavigationPage.SetHasNavigationBar(this, false);
+            
+            ViewModel = viewModel;
+
+	        InitializeComponent();
+
+            viewModel.SwitchToPrivateEvent += ViewModel_SwitchToPrivateEvent;
+
+            viewModel.SwitchToBusinessEvent += ViewModel_SwitchToBusinessEvent;
+        }
+
+        private void ViewModel_SwitchToBusinessEvent(object sender, EventArgs e)
+        {
+            Grid.SetColumn(BoxSelected, 1);
+
+            LabelPrivate.TextColor = Color.White;
+            LabelBusiness.TextColor = Color.FromHex("#003975");
+        }
+
+        private void ViewModel_SwitchToPrivateEvent(object sender, EventArgs e)
+        {
+            Grid.SetColumn(BoxSelected, 0);
+            
+            LabelPrivate.TextColor = Color.FromHex("#003975");
+            LabelBusiness.TextColor = Color.White;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace CyviTec.DataTransferObjects.DTO
+{
+   public class DeepLink
+    {
+        public string PCardNumber { get; set; }
+        public string Country { get; set; }
+    }
+}

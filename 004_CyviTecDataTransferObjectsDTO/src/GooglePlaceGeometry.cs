@@ -1,0 +1,7 @@
+namespace CyviTec.DataTransferObjects.DTO
+{
+	public class GooglePlaceGeometry
+	{
+        public GooglePlaceLocation location { get; set; }
+	}
+}

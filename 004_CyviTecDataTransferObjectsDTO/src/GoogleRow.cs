@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace CyviTec.DataTransferObjects.DTO
+{
+    public class GoogleRow
+    {
+        /// <remarks/>
+		public List<GoogleElement> elements { get; set; }
+	}
+}

@@ -1,0 +1,12 @@
+namespace CyviTec.DataTransferObjects.DTO
+{
+	public class Region
+	{
+		/// <remarks/>
+		public int idField { get; set; }
+
+		/// <remarks/>
+		public string nameField { get; set; }
+	}
+
+}

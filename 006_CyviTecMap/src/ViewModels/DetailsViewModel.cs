@@ -1,0 +1,81 @@
+using System;
+using CyviTec.Common;
+using CyviTec.Common.Classes;
+using CyviTec.Common.Services;
+using CyviTec.Common.Services.Concrete;
+using CyviTec.Common.Services.Interfaces;
+using CyviTec.Common.XForms.Enumeration;
+using CyviTec.Common.XForms.Map;
+using CyviTec.Common.XForms.Map.Pins;
+using CyviTec.Common.XForms.Map.Pins.Concrete;
+using CyviTec.Common.XForms.Utils;
+using CyviTec.DataTransferObjects;
+using CyviTec.DataTransferObjects.Mapping;
+using CyviTec.DataTransferObjects.Parking;
+using CyviTec.DataTransferObjects.Servicio;
+using CyviTec.Map.Views;
+using Xamarin.Forms;
+using Xamarin.Forms.Maps;
+
+namespace CyviTec.Map.ViewModels
+{
+    public class DetailsViewModel : ParkingSelectionBaseViewModel
+    {
+        public event EventHandler DetailsNavigationRequest;
+
+        public new ITrackingService TrackingService { get => base.TrackingService ?? null; }
+
+        private bool _isLoadingDetailParking;
+
+        public bool IsLoadingDetailParking
+        {
+            get { return _isLoadingDetailParking; }
+            set
+            {
+                _isLoadingDetailParking = value;
+                RaisePropertyChanged();
+            }
+        }
+
+        public DetailsViewModel() : base("DetailsView", "DetailsViewModel", "DetailsViewModel", "Details")
+        {
+            DependencyService.Get<TalraNix.Infrastructure.Interfaces.IDependencyInjectionContainer>().Container.
+                RegisterType<IFileCaching, RandomFileNumber>();
+            GetMap = DependencyService.Get<TalraNix.Map.IMapService>().GetMap(OperatingSystemMapsScheme.Waze);
+            GetMap.ShowTraffic = false;
+            GetMap.ShowZoomControls = false;
+            GetMap.MapType = MapType.Street;
+            GetMap.IsClusteringEnabled = true;
+            GetMap.CenterOnUserPositionAfterCenterOnItemActions = false;
+            GetMap.BindingContext = this;
+            OpenGpsChooseAppPopupCommand = new Command(OpenGpsChooseAppPopupCommandAction);
+            CloseGpsChooseAppPopupCommand = new Command(CloseGpsChooseAppPopupCommandAction);
+
+            StateImage?.Invoke(StateSheetParking.Full);
+        }
+
+        public event EventHandler ShowGpsChooseAppEvent;
+
+        public Command OpenGpsChooseAppPopupCommand { get; set; }
+        
+        public Command CloseGpsChooseAppPopupCommand { get; set; }
+
+        private void OpenGpsChooseAppPopupCommandAction()
+        {
+            ShowGpsChooseAppEvent?.Invoke(this, new EventArgs());
+        }
+
+        public event EventHandler HideGpsChooseAppEvent;
+
+        private void CloseGpsChooseAppPopupCommandAction()
+        {
+            HideGpsChooseAppEvent?.Invoke(this, new EventArgs());
+        }
+
+        #region SWITCH IMAGE
+        public delegate void SwitchImage(StateSheetParking state);
+
+        public static event SwitchImage StateImage;
+        #endregion
+    }
+}

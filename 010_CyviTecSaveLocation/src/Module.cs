@@ -1,0 +1,18 @@
+using CyviTec.Common.Constant;
+using Microsoft.Practices.Unity;
+using TalraNix.Infrastructure.Classes;
+
+namespace CyviTec.SaveLocation
+{
+    public class Module : AppModule
+    {
+        public Module(IUnityContainer container) : base(container)
+        {
+            Title = "MyModule";
+            StartPage = typeof(Views.MainPage);
+            IconSource = "modules_icon.png";
+
+            Settings.Add("SettingsKey", "SettingsKeyValue");
+        }
+    }
+}

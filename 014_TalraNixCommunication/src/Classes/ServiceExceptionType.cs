@@ -1,0 +1,9 @@
+namespace TalraNix.Communication.Classes
+{
+    public enum ServiceExceptionType
+    {
+        Standard,
+        Business,
+        Validation
+    }
+}

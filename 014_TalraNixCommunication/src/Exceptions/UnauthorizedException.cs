@@ -1,0 +1,11 @@
+using System;
+
+namespace TalraNix.Communication.Exceptions
+{
+    public class UnauthorizedException : Exception
+    {
+        public UnauthorizedException()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace TalraNix.Communication.Exceptions
+{
+    public class UnexpectedException : Exception
+    {
+        public UnexpectedException(string message) : base(message)
+        {
+        }
+    }
+}

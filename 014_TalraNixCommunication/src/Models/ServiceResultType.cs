@@ -1,0 +1,8 @@
+namespace TalraNix.Communication.Models
+{
+    public enum ServiceResultType
+    {
+        Failure,
+        Success
+    }
+}

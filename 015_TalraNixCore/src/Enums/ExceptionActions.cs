@@ -1,0 +1,10 @@
+namespace TalraNix.Core.Enums
+{
+    public enum ExceptionActions
+    {
+        NoConnexionException,
+        ServiceException,
+        UnHandledException,
+        UnauthorizedException
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace TalraNix.Core.Interfaces
+{
+    public interface IConnectedWithPing
+    {
+        Task<bool> IsConnectedWithPing();
+    }
+}
