@@ -22,7 +22,7 @@ namespace TalraNix.Core.Helpers
             return NetFxCrypto.DeriveBytes.GetBytes(password, salt, iterations, keyLengthInBytes);
         }
 
-        public static async Task<string> EncryptString(string data, IPersistentDataManager shellViewModel)
+        public static async Task<string> EncryptString(this string data, IPersistentDataManager shellViewModel)
         {
             if (string.IsNullOrEmpty(data))
             {
@@ -38,7 +38,7 @@ namespace TalraNix.Core.Helpers
             return Convert.ToBase64String(cipherBytes);
         }
 
-        public static async Task<string> DecryptString(string data, IPersistentDataManager shellViewModel)
+        public static async Task<string> DecryptString(this string data, IPersistentDataManager shellViewModel)
         {
             if (string.IsNullOrEmpty(data))
             {

@@ -225,7 +225,7 @@ namespace TalraNix.Infrastructure.Classes
             // Each Action* method passes this object's runtime type name so the dispatcher can
             // tell which screen failed. A screen overrides one of them to replace the shell-level
             // handling for itself only.
-            ShellViewModel.ActionDispatcher(ExceptionActions.NoConnexion, this.GetType().ToString(), null);
+            ShellViewModel.ActionDispatcher(ExceptionActions.NoConnexionException, this.GetType().ToString(), null);
         }
 
         /// <summary>
@@ -233,7 +233,7 @@ namespace TalraNix.Infrastructure.Classes
         /// </summary>
         public virtual void ActionUnauthorizedException()
         {
-            ShellViewModel.ActionDispatcher(ExceptionActions.Unauthorized, this.GetType().ToString(), null);
+            ShellViewModel.ActionDispatcher(ExceptionActions.UnauthorizedException, this.GetType().ToString(), null);
         }
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace TalraNix.Infrastructure.Classes
         /// <param name="ex"></param>
         public virtual void ActionUnHandledException(Exception ex)
         {
-            ShellViewModel.ActionDispatcher(ExceptionActions.UnHandled, this.GetType().ToString(), ex);
+            ShellViewModel.ActionDispatcher(ExceptionActions.UnHandledException, this.GetType().ToString(), ex);
         }
 
         #endregion

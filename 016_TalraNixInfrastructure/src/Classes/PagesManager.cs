@@ -562,7 +562,7 @@ namespace TalraNix.Infrastructure.Classes
 		{
 			IViewModel oldPage = CurrentPage.BindingContext as IViewModel;
 
-			if (NavigationMode == NavigationMode.Remember)
+			if (NavigationMode == NavigationMode.Normal)
 				Pages.Remove(CurrentPage);
 
 			RaiseNavigatedFrom(CurrentPage);
@@ -612,7 +612,7 @@ namespace TalraNix.Infrastructure.Classes
 
 			foreach (Page page in Pages.Where(x => Pages.IndexOf(x) != 0).ToList())
 			{
-				if (NavigationMode == NavigationMode.Remember)
+				if (NavigationMode == NavigationMode.Normal)
 					Pages.Remove(page);
 			}
 			RaiseNavigatedFrom(CurrentPage);

@@ -415,7 +415,7 @@ namespace TalraNix.Infrastructure.Classes
         {
             switch (action)
             {
-                case ExceptionActions.None:
+                case ExceptionActions.NoConnexionException:
                     ActionNoConnexionException();
                     break;
                 case ExceptionActions.ServiceException:
@@ -431,7 +431,7 @@ namespace TalraNix.Infrastructure.Classes
                 case ExceptionActions.UnHandledException:
                     ActionUnHandledException(ex);
                     break;
-                case ExceptionActions.RefreshTokenIfPossibleElseLogout:
+                case ExceptionActions.UnauthorizedException:
                     ActionUnauthorizedException();
                     break;
                 default:

@@ -7,7 +7,6 @@
  * Suspended events.
  */
 using TalraNix.UI.Classes;
-using TalraNix.UI.Attributes;
 using TalraNix.UI.Services;
 using Xamarin.Forms;
 using Microsoft.Practices.Unity;

@@ -1,0 +1,9 @@
+/*
+ * One entry of the menu held by MasterDetailPageExtended.WpMenuItems.
+ */
+namespace TalraNix.UI.Classes
+{
+    public class WpMenuItem
+    {
+    }
+}

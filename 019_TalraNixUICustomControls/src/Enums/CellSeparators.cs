@@ -1,0 +1,10 @@
+/*
+ * The separator drawn between the cells of a ListViewExtended.
+ */
+namespace TalraNix.UI.Enums
+{
+    public enum CellSeparators
+    {
+        None
+    }
+}
