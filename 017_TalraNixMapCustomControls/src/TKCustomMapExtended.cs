@@ -7,8 +7,6 @@ using Xamarin.Forms.Maps;
 using Xamarin.Forms;
 using TK.CustomMap;
 using TK.CustomMap.Overlays;
-using TK.CustomMap.Interfaces;
-using TK.CustomMap.Utilities;
 
 namespace TalraNix.Map.CustomControls
 {

@@ -16,8 +16,6 @@ using Android.Views;
 using Android.Widget;
 using TalraNix.Map.Android.Interfaces;
 using Xamarin.Forms.Platform.Android;
-using Android.Gms.Common.Images;
-using Android.Net;
 using TalraNix.Map.CustomControls;
 using System.Collections.Generic;
 using System;
@@ -119,7 +117,7 @@ namespace TalraNix.Map.Android.Classes
             var shapeDrawable = new ShapeDrawable(new OvalShape());
             shapeDrawable.Paint.Color = Xamarin.Forms.Color.Transparent.ToAndroid();
             // Layers draw in array order, so the image sits on top of the oval.
-            return new LayerDrawable(new Drawable[] { shapeDrawable, _context.GetDrawable("cluster.png") });
+            return new LayerDrawable(new Drawable[] { shapeDrawable, _context.GetDrawable(Resource.Drawable.cluster) });
         }
 
         SquareTextView MakeSquareTextView(Context context)
