@@ -31,7 +31,7 @@ namespace CyviTec.ServiceAgents.Account
             {
                 using (HttpClient _client = new HttpClient())
                 {
-                    string url = "https://subscriptions.example/v1/subscriptions/" + countryCode;
+                    string url = ServerSettings.Url("https://subscriptions.example/v1/subscriptions/") + countryCode;
                     // A 15-second timeout applies only to this locally created client.
                     _client.Timeout = new TimeSpan(0, 0, 15);
                     HttpContent stringContent = new StringContent(JsonConvert.SerializeObject(account));
@@ -47,19 +47,19 @@ namespace CyviTec.ServiceAgents.Account
 
         public async Task<CyviTec.DataTransferObjects.DTO.Account> GetAccount(string accountNumber)
         {
-            return await this.ExecuteGetAsync<CyviTec.DataTransferObjects.DTO.Account>("https://backend.example/api/" + $"accounts/GetAccount/{accountNumber}");
+            return await this.ExecuteGetAsync<CyviTec.DataTransferObjects.DTO.Account>(ServerSettings.Url("https://backend.example/api/") + $"accounts/GetAccount/{accountNumber}");
         }
 
         public async Task AddAccount(CyviTec.DataTransferObjects.DTO.Account account)
         {
-            await this.ExecutePostAsync<string>("https://backend.example/api/" + "accounts/AddAccount/", account);
+            await this.ExecutePostAsync<string>(ServerSettings.Url("https://backend.example/api/") + "accounts/AddAccount/", account);
         }
 
         public async Task AddFavoriteParking(string accountNumber, int idParking)
         {
             // There is no body, because both values travel in the path: account "A1" with id 7
             // gives accounts/AddFavoriteParking/A1/7.
-            await this.ExecutePostAsync<string>("https://backend.example/api/" + $"accounts/AddFavoriteParking/{accountNumber}/{idParking}", null);
+            await this.ExecutePostAsync<string>(ServerSettings.Url("https://backend.example/api/") + $"accounts/AddFavoriteParking/{accountNumber}/{idParking}", null);
         }
 
         public async Task RemoveFavoriteParking(string accountNumber, int idParking)
@@ -68,7 +68,7 @@ namespace CyviTec.ServiceAgents.Account
             {
                 using (HttpClient _client = new HttpClient())
                 {
-                    string url = "https://backend.example/api/" + $"accounts/RemoveFavoriteParking/{accountNumber}/{idParking}";
+                    string url = ServerSettings.Url("https://backend.example/api/") + $"accounts/RemoveFavoriteParking/{accountNumber}/{idParking}";
                     // The DELETE response body is read as a string and returned to ExecuteAsync,
                     // and its status code is not checked here.
                     return await (await _client.DeleteAsync(url)).Content.ReadAsStringAsync();
@@ -79,7 +79,7 @@ namespace CyviTec.ServiceAgents.Account
         public async Task SendConfirmationEmail(string email)
         {
             // The e-mail address is carried in the path, and no body is sent.
-            await this.ExecutePostAsync<string>("https://backend.example/api/" + $"accounts/SendConfirmationEmail/{email}", null);
+            await this.ExecutePostAsync<string>(ServerSettings.Url("https://backend.example/api/") + $"accounts/SendConfirmationEmail/{email}", null);
         }
     }
 }

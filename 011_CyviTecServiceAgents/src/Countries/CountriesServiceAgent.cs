@@ -9,7 +9,7 @@ namespace CyviTec.ServiceAgents.Countries
 {
     public class CountriesServiceAgent : BaseServiceAgent
     {
-        string _url = "https://backend.example/";
+        string _url = ServerSettings.Url("https://backend.example/");
         public CountriesServiceAgent(HttpClient httpClient) : base(httpClient)
         {
         }
