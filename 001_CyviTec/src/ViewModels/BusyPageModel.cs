@@ -27,6 +27,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using CyviTec.SaveLocation.Views;
 using CyviTec.Account.Classes;
+using TranslatorManager = CyviTec.Common.XForms.Classes.TranslatorManager;
 
 namespace CyviTec.ViewModels
 {

@@ -17,6 +17,7 @@ using CyviTec.DataTransferObjects.Parameters;
 using CyviTec.Feedback.Views;
 using CyviTec.Account.Views;
 using CyviTec.Account.Validation;
+using TranslatorManager = CyviTec.Common.XForms.Classes.TranslatorManager;
 
 namespace CyviTec.ViewModels
 {

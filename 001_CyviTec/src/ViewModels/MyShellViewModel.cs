@@ -25,6 +25,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using TranslatorManager = CyviTec.Common.XForms.Classes.TranslatorManager;
 
 namespace CyviTec.ViewModels
 {

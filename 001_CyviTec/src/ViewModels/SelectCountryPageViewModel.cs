@@ -17,6 +17,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using System.Collections.ObjectModel;
 using TalraNix.Communication.Classes;
+using TranslatorManager = CyviTec.Common.XForms.Classes.TranslatorManager;
 
 namespace CyviTec.ViewModels
 {

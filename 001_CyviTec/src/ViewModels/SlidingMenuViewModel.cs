@@ -17,6 +17,7 @@ using TalraNix.Infrastructure.Enums;
 using CyviTec.Common.Interfaces;
 using CyviTec.DataTransferObjects.DTO;
 using TalraNix.Infrastructure.Services;
+using TranslatorManager = CyviTec.Common.XForms.Classes.TranslatorManager;
 
 namespace CyviTec.ViewModels
 {

@@ -14,6 +14,7 @@ using CyviTec.Common.Helpers;
 using CyviTec.DataTransferObjects.DTO;
 using CyviTec.Common.XForms.Classes;
 using CyviTec.Operations.IxrevoApi;
+using TranslatorManager = CyviTec.Common.XForms.Classes.TranslatorManager;
 
 namespace CyviTec.Account.ViewModels
 {

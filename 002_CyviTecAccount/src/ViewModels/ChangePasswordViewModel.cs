@@ -11,6 +11,7 @@ using System;
 using System.Windows.Input;
 using Microsoft.Practices.Unity;
 using Xamarin.Forms;
+using TranslatorManager = CyviTec.Common.XForms.Classes.TranslatorManager;
 
 namespace CyviTec.Account.ViewModels
 {

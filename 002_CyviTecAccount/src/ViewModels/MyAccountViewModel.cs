@@ -17,6 +17,7 @@ using CyviTec.Operations.IxrevoApi;
 using TalraNix.Communication.Classes;
 using TalraNix.Infrastructure.Interfaces;
 using Microsoft.Practices.Unity;
+using TranslatorManager = CyviTec.Common.XForms.Classes.TranslatorManager;
 
 namespace CyviTec.Account.ViewModels
 {

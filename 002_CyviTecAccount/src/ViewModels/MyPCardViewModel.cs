@@ -18,6 +18,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using CyviTec.Account.Views;
 using Xamarin.Forms;
+using TranslatorManager = CyviTec.Common.XForms.Classes.TranslatorManager;
 
 namespace CyviTec.Account.ViewModels
 {

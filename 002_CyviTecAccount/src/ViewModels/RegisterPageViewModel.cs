@@ -7,6 +7,7 @@ using Microsoft.Practices.Unity;
 using System;
 using System.Windows.Input;
 using Xamarin.Forms;
+using TranslatorManager = CyviTec.Common.XForms.Classes.TranslatorManager;
 
 namespace CyviTec.Account.ViewModels
 {

@@ -17,6 +17,7 @@ using TalraNix.Infrastructure.Classes;
 using TalraNix.Infrastructure.Interfaces;
 using Xamarin.Forms;
 using Contract = CyviTec.DataTransferObjects.DTO.Contract;
+using TranslatorManager = CyviTec.Common.XForms.Classes.TranslatorManager;
 
 #endregion
 

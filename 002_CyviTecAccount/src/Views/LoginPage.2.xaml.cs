@@ -11,6 +11,7 @@ using CyviTec.Common.XForms.CustomControls;
 
 using BackImageButton = TalraNix.UI.UserControls.ImageButton;
 using RoundedBox = RoundedBoxView.Forms.Plugin.Abstractions.RoundedBoxView;
+using ExtendedLabel = CyviTec.Common.XForms.CustomControls.ExtendedLabel;
 
 namespace CyviTec.Account.Views
 {

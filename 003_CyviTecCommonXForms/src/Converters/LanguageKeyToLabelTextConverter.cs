@@ -6,8 +6,8 @@ using System;
 using System.Globalization;
 using CyviTec.Common.XForms.Classes;
 using TalraNix.Infrastructure.Classes;
-using TalraNix.Infrastructure.Constants;
 using Xamarin.Forms;
+using TranslatorManager = CyviTec.Common.XForms.Classes.TranslatorManager;
 
 namespace CyviTec.Common.XForms.Converters
 {
@@ -21,10 +21,10 @@ namespace CyviTec.Common.XForms.Converters
 
             if (TalraNixApplication.ShellViewModel.GetApplicationIdentifier() == ApplicationIdentifier.Miritor)
             {
-                return TranslatorManager.GetTranslation(key + "_miritor");
+                return TranslatorManager.GetTranslation(key + "_miritor").Result;
             }
 
-            return TranslatorManager.GetTranslation(key);
+            return TranslatorManager.GetTranslation(key).Result;
         }
 
         public Object ConvertBack(Object value, Type targetType, Object parameter, CultureInfo culture)

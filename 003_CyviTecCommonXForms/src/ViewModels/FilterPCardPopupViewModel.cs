@@ -10,6 +10,7 @@ using TalraNix.Infrastructure.Classes;
 using TalraNix.Infrastructure.Interfaces;
 using Xamarin.Forms;
 using CyviTec.Common.XForms.Classes;
+using TranslatorManager = CyviTec.Common.XForms.Classes.TranslatorManager;
 
 namespace CyviTec.Common.XForms.ViewModels
 {

@@ -17,6 +17,7 @@ namespace CyviTec.Feedback.ViewModels
     using CyviTec.Operations.FeedBack;
     using TalraNix.Communication.Classes;
     using System.Text.RegularExpressions;
+    using TranslatorManager = CyviTec.Common.XForms.Classes.TranslatorManager;
 
     /// <summary>
     /// Represent MyModule Main Page View Model.

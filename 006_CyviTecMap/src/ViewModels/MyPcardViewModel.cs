@@ -11,6 +11,7 @@ using TalraNix.Infrastructure.Interfaces;
 using System;
 using System.Windows.Input;
 using Xamarin.Forms;
+using TranslatorManager = CyviTec.Common.XForms.Classes.TranslatorManager;
 
 namespace CyviTec.Map.ViewModels
 {

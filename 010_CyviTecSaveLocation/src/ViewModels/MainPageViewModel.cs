@@ -17,6 +17,7 @@ using System.Windows.Input;
 using Microsoft.Practices.Unity;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
+using TranslatorManager = CyviTec.Common.XForms.Classes.TranslatorManager;
 
 namespace CyviTec.SaveLocation.ViewModels
 {

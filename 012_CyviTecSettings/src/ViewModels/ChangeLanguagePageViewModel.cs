@@ -10,6 +10,7 @@ using TalraNix.Infrastructure.Interfaces;
 using Microsoft.Practices.Unity;
 using Xamarin.Forms;
 using System.Windows.Input;
+using TranslatorManager = CyviTec.Common.XForms.Classes.TranslatorManager;
 
 namespace CyviTec.Settings.ViewModels
 {

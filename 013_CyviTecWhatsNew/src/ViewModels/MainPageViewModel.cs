@@ -14,6 +14,7 @@ using CyviTec.DataTransferObjects.DTO;
 using Xamarin.Forms;
 using TalraNix.Communication.Classes;
 using CyviTec.Common.Interfaces;
+using TranslatorManager = CyviTec.Common.XForms.Classes.TranslatorManager;
 
 namespace CyviTec.WhatsNew.ViewModels
 {
