@@ -133,7 +133,7 @@ namespace CyviTec.Account.ViewModels
                     NavigationParameters parameters = new NavigationParameters();
                     parameters.Parameters.Add("ForgotPassword", true);
                     parameters.Parameters.Add("IdContract", IdContract);
-                    ShellViewModel.NavigateToPage(typeof(ResetPasswordPage), withSplashScreen: false, parameters, true);
+                    ShellViewModel.NavigateToPage(typeof(ResetPasswordPage), isModal: false, parameters, true);
                 });
             }
         }
@@ -390,7 +390,7 @@ namespace CyviTec.Account.ViewModels
 
                     }
 
-                    ShellViewModel.SetUserToken(token, store: true);
+                    ShellViewModel.SetUserToken(token, saveToPersistent: true);
 
                     ((IUserInfosViewModel)ShellViewModel).LoggedIn = true;
                     ((IRaiseTranslationReady)ShellViewModel).RaiseTranslationReady();

@@ -4,7 +4,6 @@ using CyviTec.DataTransferObjects.DTO;
 using CyviTec.Account.ViewModels;
 using TalraNix.Core.Classes;
 using TalraNix.Infrastructure.Classes;
-using TalraNix.UI.Infrastructure.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -384,7 +383,7 @@ namespace CyviTec.Account.ViewModels
 
             if (_paymentInfo != null)
             {
-                if (_paymentInfo.paymentMethod == PaymentMethodExtensions.PaymentMethodString(PaymentMethod.CreditCard))
+                if (_paymentInfo.paymentMethod == PaymentMethodExtensions.PaymentMethodString(PaymentMethod.DirectCreditCard))
                 {
                     if (_paymentInfo.creditCardInfo != null)
                     {

@@ -5,7 +5,6 @@ using CyviTec.DataTransferObjects.DTO;
 using CyviTec.Account.ViewModels;
 using TalraNix.Core.Classes;
 using TalraNix.Infrastructure.Classes;
-using TalraNix.UI.Infrastructure.Interfaces;
 using System.Windows.Input;
 using Xamarin.Forms;
 using CyviTec.Account.Views;

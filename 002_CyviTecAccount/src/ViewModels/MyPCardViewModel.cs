@@ -3,7 +3,6 @@ using CyviTec.Common.XForms.Classes;
 using CyviTec.Common.XForms.Constants;
 using CyviTec.Common.XForms.Views;
 using CyviTec.DataTransferObjects.DTO;
-using CyviTec.DataTransferObjects.DTO.Enum;
 using CyviTec.Operations.IxrevoApi;
 using TalraNix.Communication.Classes;
 using TalraNix.Infrastructure;

@@ -28,7 +28,7 @@ namespace CyviTec.Account.Views
             var viewModel = this.ViewModel as ChangeCustomerInfoViewModel;
             if (viewModel != null)
             {
-                if (viewModel.CustomerType == CustomerTypeEnum.B2C.CustomerTypeString())
+                if (viewModel.CustomerType == CustomerTypeEnum.Individual.CustomerTypeString())
                 {
                     for (int i = 0; i < 15; i++)
                     {

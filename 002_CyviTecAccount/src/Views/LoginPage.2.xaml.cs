@@ -15,7 +15,6 @@ using ExtendedLabel = CyviTec.Common.XForms.CustomControls.ExtendedLabel;
 
 namespace CyviTec.Account.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LoginPage : ContentPage, IView
     {
         #region [ Constants ]

@@ -1,5 +1,4 @@
  using CyviTec.Account.ViewModels;
-using CyviTec.Common.Classes;
 using CyviTec.DataTransferObjects.DTO;
 using TalraNix.Infrastructure.Interfaces;
 using Xamarin.Forms;
@@ -25,7 +24,7 @@ namespace CyviTec.Account.Views
         private void InitCustomerInfos()
         {
             var viewmodel = ViewModel as MyAccountViewModel;
-            if (viewmodel != null && viewmodel.CustomerType == CustomerTypeEnum.b2c.CustomerTypeString())
+            if (viewmodel != null && viewmodel.CustomerType == CustomerTypeEnum.Individual.CustomerTypeString())
             {
                 for (int i = 0; i < 13; i++)
                 {

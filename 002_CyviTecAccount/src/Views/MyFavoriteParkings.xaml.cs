@@ -1,5 +1,4 @@
 using CyviTec.Account.ViewModels;
-using CyviTec.Common.Classes;
 using CyviTec.Common.Services;
 using CyviTec.DataTransferObjects.DTO;
 using TalraNix.Infrastructure.Interfaces;

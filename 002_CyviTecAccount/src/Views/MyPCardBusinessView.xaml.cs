@@ -1,4 +1,3 @@
-using CyviTec.Common.Classes;
 using CyviTec.DataTransferObjects.DTO;
 using Xamarin.Forms;
 
