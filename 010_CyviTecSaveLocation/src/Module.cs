@@ -1,4 +1,3 @@
-using CyviTec.Common.Constant;
 using Microsoft.Practices.Unity;
 using TalraNix.Infrastructure.Classes;
 

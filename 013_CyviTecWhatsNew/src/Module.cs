@@ -1,6 +1,5 @@
 using CyviTec.WhatsNew.Views;
 using TalraNix.Infrastructure.Classes;
-using TalraNix.UI.Views;
 using Microsoft.Practices.Unity;
 
 namespace CyviTec.WhatsNew

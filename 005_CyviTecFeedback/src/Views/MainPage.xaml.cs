@@ -12,7 +12,6 @@ namespace CyviTec.Feedback.Views
     /// <summary>
     /// Represent MyModule Main Page
     /// </summary>
-    [XamlFilePath("Views/MainPage.xaml")]
     public partial class MainPage : ContentPage
     {
         /// <summary>

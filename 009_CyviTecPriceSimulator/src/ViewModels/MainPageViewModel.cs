@@ -1,10 +1,8 @@
 using CyviTec.Common.XForms.Classes;
-using CyviTec.Common.XForms.Classes.DependencyServices;
 using CyviTec.Common.XForms.Helpers;
 using CyviTec.DataTransferObjects.DTO;
 using CyviTec.Operations.Parking;
 using CyviTec.Operations.PriceSimulator;
-using CyviTec.Operations.Various;
 using Microsoft.Practices.Unity;
 using TalraNix.Communication.Classes;
 using TalraNix.Core.Classes;

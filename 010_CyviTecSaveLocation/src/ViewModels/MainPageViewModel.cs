@@ -320,7 +320,7 @@ namespace CyviTec.SaveLocation.ViewModels
 
             if (parkings == null)
             {
-                parkings = await _parkingManager.GetData();
+                parkings = await _parkingManager.GetData(false);
             }
 
             if (parkings != null)

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using CyviTec.Common.Services;
-using CyviTec.Common.XForms.Views.Base;
 using CyviTec.SaveLocation.ViewModels;
 
 namespace CyviTec.SaveLocation.Views

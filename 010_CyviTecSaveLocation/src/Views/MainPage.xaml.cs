@@ -3,8 +3,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using CyviTec.Common.Services;
-using CyviTec.Common.XForms.Views.Base;
-using TalraNix.Infrastructure.Core;
 using CyviTec.Common.XForms.Helpers;
 using CyviTec.SaveLocation.ViewModels;
 

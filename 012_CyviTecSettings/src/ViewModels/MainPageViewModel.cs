@@ -4,7 +4,6 @@ using CyviTec.Common.XForms.Classes;
 using CyviTec.DataTransferObjects.DTO;
 using CyviTec.Operations;
 using CyviTec.Settings.Views;
-using CyviTec.Views;
 using TalraNix.Communication.Classes;
 using TalraNix.Infrastructure.Classes;
 using TalraNix.Infrastructure.Interfaces;
