@@ -1,19 +1,11 @@
 using System;
 using CyviTec.Common;
-using CyviTec.Common.Classes;
 using CyviTec.Common.Services;
-using CyviTec.Common.Services.Concrete;
-using CyviTec.Common.Services.Interfaces;
 using CyviTec.Common.XForms.Enumeration;
 using CyviTec.Common.XForms.Map;
-using CyviTec.Common.XForms.Map.Pins;
-using CyviTec.Common.XForms.Map.Pins.Concrete;
-using CyviTec.Common.XForms.Utils;
 using CyviTec.DataTransferObjects;
-using CyviTec.DataTransferObjects.Mapping;
-using CyviTec.DataTransferObjects.Parking;
-using CyviTec.DataTransferObjects.Servicio;
 using CyviTec.Map.Views;
+using Microsoft.Practices.Unity;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 

@@ -1,7 +1,5 @@
 using CyviTec.Common.Utils;
 using CyviTec.Common.XForms.Classes;
-using CyviTec.Common.XForms.Commands;
-using CyviTec.Common.XForms.Services;
 using CyviTec.DataTransferObjects;
 using CyviTec.Map.Models;
 using CyviTec.Operations;
@@ -54,7 +52,7 @@ namespace CyviTec.Map.ViewModels
 
         private void CloseViewCommandExecute()
         {
-            ShellViewModel.NavigateToPrevious(animated: false, parameters: null, windowBack: true);
+            ShellViewModel.NavigateToPrevious(animated: false, parameters: null, isModal: true);
         }
         private async void ValidateCommandExecute()
         {
@@ -64,7 +62,7 @@ namespace CyviTec.Map.ViewModels
                 ShellViewModel.SavePersistentPropertyAsync("NumPCardKey", Model.PCardNumber, false);
                 NavigationParameters p = new NavigationParameters();
                 p.Parameters.Add("NumPCardKey", Model.PCardNumber);
-                ShellViewModel.NavigateToPrevious(animated: false, parameters: p, windowBack: true);
+                ShellViewModel.NavigateToPrevious(animated: false, parameters: p, isModal: true);
             }
             else
                 await ShellViewModel.ShowMessage(await TranslatorManager.GetTranslation("Warning"), await TranslatorManager.GetTranslation("PcardFormatError"), "Ok");

@@ -1,27 +1,14 @@
 using Xamarin.Forms;
 using TK.CustomMap;
 using Xamarin.Essentials;
-using TK.CustomMap.Api.Google;
-using TK.CustomMap.Models;
-using Polyline = TK.CustomMap.Polyline;
 using System.Resources;
 using CyviTec.Common;
-using TalraNix.Infrastructure.Constants;
 using Xamarin.Forms.Maps;
-using CyviTec.DataTransferObjects.Servicio;
 using System.ComponentModel;
-using CyviTec.DataTransferObjects.Parking;
-using CyviTec.DataTransferObjects.FavoritesOptions;
-using CyviTec.Common.Classes;
-using CyviTec.Common.XForms.Map.Pins;
 using CyviTec.Common.XForms.Map;
 using CyviTec.Common.Services;
-using TalraNix.Services.Classes;
-using CyviTec.DataTransferObjects.Mapping;
-using CyviTec.Common.XForms.Utils;
-using CyviTec.DataTransferObjects.Mapbox;
-using CyviTec.Common.XForms.Map.Pins.Concrete;
 using CyviTec.Common.XForms.Enumeration;
+using Microsoft.Practices.Unity;
 
 namespace CyviTec.Map.ViewModels
 {

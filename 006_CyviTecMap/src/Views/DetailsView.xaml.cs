@@ -1,30 +1,15 @@
 using System;
 using CyviTec.Common;
-using CyviTec.Common.Classes;
 using CyviTec.Common.Services;
 using CyviTec.Common.XForms.Map;
-using CyviTec.DataTransferObjects.Mapbox;
 using CyviTec.Map.ViewModels;
 using TalraNix.Infrastructure.Interfaces;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using TK.CustomMap.Api.Google;
-using TK.CustomMap.Models;
 using Xamarin.Essentials;
 using TK.CustomMap;
-using Polyline = TK.CustomMap.Polyline;
-using CyviTec.Common.XForms.Map.Pins;
-using CyviTec.DataTransferObjects.Parking;
-using CyviTec.Common.XForms.Utils;
 using CyviTec.DataTransferObjects;
-using TalraNix.Infrastructure.Constants;
-using CyviTec.DataTransferObjects.Servicio;
 using Xamarin.Forms.Maps;
-using CyviTec.DataTransferObjects.FavoritesOptions;
-using CyviTec.Common.XForms.Map.Pins.Concrete;
-using CyviTec.Common.Services.Concrete;
-using CyviTec.DataTransferObjects.TexteInfoPartParking;
-using CyviTec.DataTransferObjects.Mapping;
 using CyviTec.Common.XForms.Enumeration;
 
 namespace CyviTec.Map.Views

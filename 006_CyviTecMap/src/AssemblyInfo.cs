@@ -1,0 +1,7 @@
+/*
+ * Has the Xamarin.Forms build tasks compile every XAML file of the map module at build time (XamlC),
+ * as its pages carry no [XamlCompilation] of their own.
+ */
+using Xamarin.Forms.Xaml;
+
+[assembly: XamlCompilation(XamlCompilationOptions.Compile)]

@@ -1,0 +1,9 @@
+/*
+ * Platform service (DependencyService) for the map tiles of the car-park selection screens.
+ */
+namespace CyviTec.Common.Services
+{
+    public interface IMapboxService
+    {
+    }
+}
