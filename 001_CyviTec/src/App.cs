@@ -50,7 +50,7 @@ namespace CyviTec
         {
             TalraNix.UI.XForms.Init();
 
-            TranslatorManager.Init();
+            CyviTec.Common.XForms.Classes.TranslatorManager.Init();
 
             Run();
         }
@@ -79,6 +79,20 @@ namespace CyviTec
             Container.RegisterType(typeof(WhatsNew.Module), new ContainerControlledLifetimeManager());
             Container.RegisterType(typeof(Settings.Module), new ContainerControlledLifetimeManager());
             Container.RegisterType(typeof(Account.Module), new ContainerControlledLifetimeManager());
+
+            ModulesManager.RegisterModule(typeof(Feedback.Module));
+            ModulesManager.RegisterModule(typeof(Map.Module));
+            ModulesManager.RegisterModule(typeof(News.Module));
+            ModulesManager.RegisterModule(typeof(PriceSimulator.Module));
+            ModulesManager.RegisterModule(typeof(SaveLocation.Module));
+            ModulesManager.RegisterModule(typeof(WhatsNew.Module));
+            ModulesManager.RegisterModule(typeof(Settings.Module));
+            ModulesManager.RegisterModule(typeof(Account.Module));
+        }
+
+        public override void SetTranslatorManager()
+        {
+            TranslatorManager = new AppTranslatorManager();
         }
 
         public override void InitializeShell()
@@ -154,7 +168,7 @@ namespace CyviTec
                     Dictionary<object, object> parameters = new Dictionary<object, object>();
 
                     //Language
-                    String sCurrentLanguage = TranslatorManager.GetLanguageString();
+                    String sCurrentLanguage = CyviTec.Common.XForms.Classes.TranslatorManager.GetLanguageString();
 
                     parameters.Add("Language", sCurrentLanguage.ToUpper());
 

@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using CyviTec.Account.Models;
 using CyviTec.Common.XForms.Classes;
 using TalraNix.Core.Interfaces;
 using TalraNix.Infrastructure.Classes;
@@ -9,12 +8,9 @@ using Xamarin.Forms;
 using Microsoft.Practices.Unity;
 using CyviTec.DataTransferObjects.DTO;
 using CyviTec.Common.Constants;
-using CyviTec.Common.Enum;
 using CyviTec.Common.Interfaces;
-using CyviTec.DataTransferObjects.Parameters;
 using CyviTec.Feedback.Views;
 using CyviTec.Account.Views;
-using CyviTec.Account.Validation;
 
 namespace CyviTec.ViewModels
 {

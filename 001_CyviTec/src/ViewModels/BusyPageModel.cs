@@ -14,10 +14,8 @@ using System.Collections.Generic;
 using CyviTec.Common.Constants;
 using Xamarin.Forms.Internals;
 using CyviTec.WhatsNew.Views;
-using CyviTec.Settings.Classes;
 using CyviTec.Views;
 using CyviTec.Operations.Parking;
-using CyviTec.Operations.Location;
 using CyviTec.Operations.Countries;
 using CyviTec.News.Views;
 using CyviTec.Operations.News;
@@ -26,7 +24,6 @@ using TalraNix.Core.Interfaces;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using CyviTec.SaveLocation.Views;
-using CyviTec.Account.Classes;
 using TranslatorManager = CyviTec.Common.XForms.Classes.TranslatorManager;
 
 namespace CyviTec.ViewModels
@@ -116,13 +113,13 @@ namespace CyviTec.ViewModels
         {
             var parkingManager = new DataManager<IList<Parking>>(() => ParkingOperations.GetParkings(TranslatorManager.GetLanguageString()), ShellViewModel as IPersistentDataManager, "ParkingsList", false, "CyviTec.Common.JsonData.ParkingDetailsList.json", typeof(ModuleConstants).GetTypeInfo().Assembly);
             Container.RegisterInstance(parkingManager, new ContainerControlledLifetimeManager());
-            parkingManager.GetData(dataCache: false, forceRefreshFromService: false, synchronizeExpirationCacheCompleted: null);
+            parkingManager.GetData(false, false, null);
             var countryManager = new DataManager<IList<Country>>(() => CountriesOperations.GetCountries(TranslatorManager.GetLanguageString()), ShellViewModel as IPersistentDataManager, "CountriesList", false);
             Container.RegisterInstance(countryManager, new ContainerControlledLifetimeManager());
-            countryManager.GetData(dataCache: false, forceRefreshFromService: false, synchronizeExpirationCacheCompleted: null);
+            countryManager.GetData(false, false, null);
             var newsManager = new DataManager<IList<CyviTec.DataTransferObjects.DTO.News>>(() => NewsOperations.GetNews(null, ShellViewModel), ShellViewModel as IPersistentDataManager, "NewsList", false);
             Container.RegisterInstance(newsManager, new ContainerControlledLifetimeManager());
-            await (Xamarin.Forms.Application.Current as Common.Interfaces.ITranslationDataManager).TranslationDataManager.GetData(dataCache: false, forceRefreshFromService: false, synchronizeExpirationCacheCompleted: null);
+            await (Xamarin.Forms.Application.Current as Common.Interfaces.ITranslationDataManager).TranslationDataManager.GetData(false, false, null);
             ((MyShellViewModel)ShellViewModel).RaiseTranslationReady();
         }
     }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using CyviTec.Account.Models;
 using CyviTec.Common.Constants;
 using CyviTec.DataTransferObjects.DTO;
 using CyviTec.Models;
@@ -11,7 +10,6 @@ using TalraNix.Infrastructure.Classes;
 using TalraNix.Infrastructure.Interfaces;
 using Xamarin.Forms;
 using Microsoft.Practices.Unity;
-using TalraNix.UI.InteractionRequests;
 using System.Collections.ObjectModel;
 using TalraNix.Core.Classes;
 
@@ -47,7 +45,7 @@ namespace CyviTec.ViewModels
         async void SetFacilities()
         {
             var listF = new List<Facility>();
-            var parkings = await _parkingManager.GetData();
+            var parkings = await _parkingManager.GetData(false);
             if(parkings != null)
             {
                 foreach (Parking p in parkings)
@@ -90,7 +88,7 @@ namespace CyviTec.ViewModels
 		{
 			var listM = new List<FilterModel>();
 			var methods = new List<string> { "cash", "p card", "amex", "mastercard", "visa", "maestro", "ec", "servipark app" };
-            var parkings = await _parkingManager.GetData();
+            var parkings = await _parkingManager.GetData(false);
             if (parkings != null)
             {
                 foreach (Parking p in parkings)

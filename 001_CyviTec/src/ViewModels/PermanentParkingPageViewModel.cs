@@ -1,13 +1,8 @@
-using CyviTec.Views.SaveLocation;
-using CyviTec.Views.SaveLocation.MyCarLocation;
 using CyviTec.Common.XForms.Classes;
 using CyviTec.Common.XForms.Helpers;
 using CyviTec.Common.XForms.Interfaces;
 using CyviTec.Common.XForms.ViewModels;
-using CyviTec.Operations.Helpers;
-using CyviTec.Operations.Interfaces;
 using CyviTec.Operations.IxrevoApi;
-using CyviTec.Operations.Services;
 using TalraNix.Core.Interfaces;
 using TalraNix.Infrastructure.Classes;
 using TalraNix.Infrastructure.Interfaces;
@@ -17,8 +12,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Windows.Input;
 using Microsoft.Practices.Unity;
 using CyviTec.Views;
-using CyviTec.ViewModels.MyParkings;
-using CyviTec.Views.MyParkings;
 using Xamarin.Forms;
 
 namespace CyviTec.ViewModels

@@ -6,17 +6,14 @@ using Microsoft.Practices.Unity;
 using System;
 using Xamarin.Forms;
 using System.Windows.Input;
-using CyviTec.Common.DTO.DTO;
 using CyviTec.Common.XForms.Interfaces;
 using CyviTec.Common.Services;
-using TalraNix.Infrastructure.Classes.Structures;
 using CyviTec.Common.XForms.Classes;
 using CyviTec.Common.XForms.Views;
 using CyviTec.Views;
 using TalraNix.Infrastructure.Enums;
 using CyviTec.Common.Interfaces;
 using CyviTec.DataTransferObjects.DTO;
-using TalraNix.Infrastructure.Services;
 using TranslatorManager = CyviTec.Common.XForms.Classes.TranslatorManager;
 
 namespace CyviTec.ViewModels

@@ -58,7 +58,10 @@ namespace XamarinFormsPlatform
 
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => _httpClient.GetStreamAsync(uri, cancellationToken);
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("No isolated storage on this machine.");
+        /// <summary>
+        /// The image cache of UriImageSource: a directory under the machine's temporary folder.
+        /// </summary>
+        public IIsolatedStorageFile GetUserStoreForApplication() => new DirectoryStore(Path.Combine(Path.GetTempPath(), "xamarin-forms-store"));
 
         public void OpenUriAction(Uri uri) => Platform.OpenUri(uri);
 
@@ -155,5 +158,33 @@ namespace XamarinFormsPlatform
     internal class SystemResourcesProvider : ISystemResourcesProvider
     {
         public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+    }
+
+    /// <summary>
+    /// Isolated storage of the application as a plain directory.
+    /// </summary>
+    internal class DirectoryStore : IIsolatedStorageFile
+    {
+        private readonly string _root;
+
+        public DirectoryStore(string root)
+        {
+            _root = root;
+            Directory.CreateDirectory(root);
+        }
+
+        private string Full(string path) => Path.Combine(_root, path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => Task.FromResult<Stream>(File.Open(Full(path), mode, access));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(File.Open(Full(path), mode, access, share));
     }
 }
