@@ -87,6 +87,23 @@ namespace XamarinFormsPlatform
         }
 
         /// <summary>
+        /// The shown page as it would be printed once the app is idle; its numbers are the ones that
+        /// Do takes. Lets a program (a script, a test) use the app as a user does.
+        /// </summary>
+        public string Screen()
+        {
+            Platform.WaitIdle(150, 5000);
+            string screen = Platform.Invoke(Render);
+            _shownTargets = _targets;
+            return screen;
+        }
+
+        /// <summary>
+        /// Runs one command as the user types it; an error is thrown.
+        /// </summary>
+        public void Do(string line) => Platform.Invoke(() => Execute(line.Trim()));
+
+        /// <summary>
         /// Writes a line of the screen being printed.
         /// </summary>
         public void Line(string text) => _screen.Append(_indent).AppendLine(text);
