@@ -241,7 +241,7 @@ namespace TalraNix.UI.CustomControls
                     // Integer math spreads angles from 180 toward 90. With 4 items the step is 90
                     // / 3 = 30, giving 180, 150, 120, 90. With 5 items the step is 90 / 4 = 22, so
                     // the last item lands at 92.
-                    int angle = startAngle - ((startAngle / 2) / (_menuItemsGrid.Children.Count - 1)) * i;
+                    int angle = startAngle - ((startAngle / 2) / Math.Max(1, _menuItemsGrid.Children.Count - 1)) * i;
 
                     double targetX = 0, targetY = 0;
                     if (IsLinear)
@@ -288,7 +288,7 @@ namespace TalraNix.UI.CustomControls
                     var item = _menuItemsGrid.Children[i];
                     item.InputTransparent = false;
                     int startAngle = 180;
-                    int angle = startAngle - ((startAngle / 2) / (_menuItemsGrid.Children.Count - 1)) * i;
+                    int angle = startAngle - ((startAngle / 2) / Math.Max(1, _menuItemsGrid.Children.Count - 1)) * i;
 
                     double targetX = 0, targetY = 0;
                     if (IsLinear)

@@ -90,9 +90,8 @@ namespace TalraNix.UI.CustomControls
         #region SAVED PROPERTIES
 
         /// <summary>
-        /// Captured once in the constructor, so it holds the background as it was at construction
-        /// time. A BackgroundColor set afterwards is not stored here, and unchecking restores the
-        /// captured value.
+        /// The background while not checked, kept up to date as BackgroundColor is set; unchecking
+        /// restores it.
         /// </summary>
         Color _savedBackgroundColor;
         #endregion
@@ -145,6 +144,8 @@ namespace TalraNix.UI.CustomControls
         protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
             base.OnPropertyChanged(propertyName);
+            if (propertyName == nameof(BackgroundColor) && !IsChecked)
+                _savedBackgroundColor = BackgroundColor;
             if (propertyName == "Content" && Content != null)
             {
                 AddTapGesture();

@@ -80,7 +80,7 @@ namespace TalraNix.UI.CustomControls
             // from the previous source on screen.
             if (control.ItemsSource != null)
             {
-                var collectionBind = new ObservableCollection<object>(control.ItemsSource.Cast<object>());
+                var collectionBind = control.ItemsSource as System.Collections.Specialized.INotifyCollectionChanged ?? new ObservableCollection<object>(control.ItemsSource.Cast<object>());
 
                 if (collectionBind != null)
                 {

@@ -123,10 +123,15 @@ namespace TalraNix.UI.CustomControls
                 {
                     collectionBind.CollectionChanged += (object sender, NotifyCollectionChangedEventArgs args) =>
                     {
-                        this.UpdateItems(args);
+                        if (sender == this.ItemsSource)
+                            this.UpdateItems(args);
                     };
                 }
 
+                // A new source replaces the entries; the selection is looked up again in it by BuildItems.
+                this.SelectedIndexChanged -= this.PickerExtended_SelectedIndexChanged;
+                this.Items.Clear();
+                this.SelectedIndexChanged += this.PickerExtended_SelectedIndexChanged;
                 this.BuildItems();
             }
         }

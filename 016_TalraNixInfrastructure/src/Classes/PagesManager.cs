@@ -465,9 +465,7 @@ namespace TalraNix.Infrastructure.Classes
 
 				if (!isModal)
 				{
-					if (CurrentPage is GenericPage)
-						((GenericPage)CurrentPage).SendBackButtonPressed();
-					else
+					if (!(CurrentPage is GenericPage) || !((GenericPage)CurrentPage).SendBackButtonPressed())
 						await NavigationPage.Navigation.PopAsync(animated);
 				}
 				else

@@ -1,0 +1,191 @@
+/*
+ * The rules the TalraNix.UI controls (019) rest on, through the controls on a page of the platform
+ * stand-in, used as a user does in the console renderer: a repeater follows its bound list, a picker
+ * shows the list it is given and keeps its choice in step, a circular menu with one item opens and
+ * closes, a toggle button gets its own background back, and a GenericPage goes back through its
+ * content views before the page is left.
+ */
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Microsoft.Practices.Unity;
+using TalraNix.Infrastructure.Classes;
+using TalraNix.UI.CustomControls;
+using Xamarin.Forms;
+using XamarinFormsPlatform;
+using Xunit;
+using Platform = XamarinFormsPlatform.Platform;
+
+namespace CyviTec.Tests.Controls
+{
+    public class ControlsTests
+    {
+        private readonly ConsoleRenderer _renderer = new ConsoleRenderer(TextReader.Null, TextWriter.Null);
+        private readonly int _errors = Platform.Errors.Count;
+
+        public ControlsTests()
+        {
+            // What the user cannot see is not printed (a closed CircularMenu's items are transparent).
+            _renderer.Printers.Add(element => element is VisualElement { Opacity: 0 });
+        }
+
+        private void Show(View content) => Platform.Start(() => new Application { MainPage = new ContentPage { Title = "Controls", Content = content } });
+
+        private string Screen => _renderer.Screen();
+
+        private void Tap(string text) => _renderer.Do("tap " + NumberOf(text));
+
+        private int NumberOf(string text)
+        {
+            var match = Regex.Match(Screen, @"\[(\d+)\][^\n]*" + Regex.Escape(text));
+            Assert.True(match.Success, $"\"{text}\" is not on the screen:\n{Screen}");
+            return int.Parse(match.Groups[1].Value);
+        }
+
+        private static Label Bound(string path)
+        {
+            var label = new Label();
+            label.SetBinding(Label.TextProperty, path);
+            return label;
+        }
+
+        [Fact]
+        public void ItemsControlShowsTheItemsAddedToAndRemovedFromItsListAndTapsRunTheCommandWithTheItem()
+        {
+            var parkings = new ObservableCollection<string> { "Grand-Place", "Gare du Midi" };
+            var clicked = new List<string>();
+            Show(new ItemsControl
+            {
+                ItemTemplate = new DataTemplate(() => Bound(".")),
+                ItemsSource = parkings,
+                ItemClickCommand = new Command<string>(clicked.Add)
+            });
+            Assert.Contains("tap Grand-Place", Screen);
+
+            Platform.Invoke(() =>
+            {
+                parkings.Add("Flagey");
+                parkings.Remove("Grand-Place");
+            });
+            Assert.Contains("tap Flagey", Screen);
+            Assert.DoesNotContain("Grand-Place", Screen);
+
+            Tap("Flagey");
+            Assert.Equal(new[] { "Flagey" }, clicked);
+        }
+
+        private class City
+        {
+            public int Id { get; set; }
+            public string Name { get; set; }
+        }
+
+        private class Choice
+        {
+            public City City { get; set; }
+        }
+
+        [Fact]
+        public void PickerExtendedShowsOnlyItsCurrentListAndKeepsTheBoundChoiceInStep()
+        {
+            var belgium = new ObservableCollection<City> { new City { Id = 1, Name = "Brussels" }, new City { Id = 2, Name = "Antwerp" } };
+            var choice = new Choice();
+            var commands = 0;
+            var picker = new PickerExtended { DisplayMember = "Name", SelectedValuePath = "Id", Command = new Command(() => commands++), BindingContext = choice };
+            picker.SetBinding(PickerExtended.SelectedItemProperty, "City");
+            picker.ItemsSource = belgium;
+            Show(picker);
+
+            _renderer.Do($"pick {NumberOf("picker")} 1");
+            Assert.Same(belgium[1], choice.City);
+            Assert.Equal(1, commands);
+
+            // A new list from the server: new objects, the chosen one found again by its Id.
+            var refreshed = new ObservableCollection<City> { new City { Id = 3, Name = "Ghent" }, new City { Id = 2, Name = "Antwerp" }, new City { Id = 1, Name = "Brussels" } };
+            Platform.Invoke(() => picker.ItemsSource = refreshed);
+            Assert.Contains("picker : 0 Ghent | 1* Antwerp | 2 Brussels", Screen);
+            Assert.Same(refreshed[1], choice.City);
+
+            // The old list is no longer followed; the new one is.
+            Platform.Invoke(() =>
+            {
+                belgium.Add(new City { Id = 4, Name = "Liège" });
+                refreshed.Add(new City { Id = 5, Name = "Namur" });
+            });
+            Assert.Contains("picker : 0 Ghent | 1* Antwerp | 2 Brussels | 3 Namur", Screen);
+
+            _renderer.Do($"pick {NumberOf("picker")} 3");
+            Assert.Same(refreshed[3], choice.City);
+        }
+
+        [Fact]
+        public void CircularMenuWithOneItemOpensItToTheLeftAndClosesIt()
+        {
+            var chosen = new List<object>();
+            var menu = new CircularMenu
+            {
+                ItemTemplate = new DataTemplate(() =>
+                {
+                    var button = new FeedbackButton { Content = Bound("."), Command = new Command<object>(chosen.Add) };
+                    button.SetBinding(FeedbackButton.CommandParameterProperty, ".");
+                    return button;
+                }),
+                MainButtonTemplate = new DataTemplate(() => new Label { Text = "Actions" }),
+                ItemsSource = new List<string> { "Directions" }
+            };
+            Show(menu);
+            Assert.DoesNotContain("Directions", Screen);
+
+            Tap("Actions");
+            Assert.Contains("tap Directions", Screen);
+            var item = Platform.Invoke(() => menu.Descendants().OfType<FeedbackButton>().First(button => button.BindingContext is string));
+            Assert.Equal((-80.0, 0.0), (item.TranslationX, Math.Round(item.TranslationY, 6)));
+
+            Tap("Directions");
+            Assert.Equal(new object[] { "Directions" }, chosen);
+
+            Tap("Actions");
+            Assert.DoesNotContain("Directions", Screen);
+            Assert.Equal(_errors, Platform.Errors.Count);
+        }
+
+        [Fact]
+        public void UncheckedToggleFeedbackButtonGetsItsOwnBackgroundBack()
+        {
+            // Set after the constructor, as XAML sets it.
+            var button = new FeedbackButton { IsToggleButton = true, CheckedBackgroundColor = Color.Orange, BackgroundColor = Color.Navy, Content = new Label { Text = "Favourite" } };
+            Show(button);
+
+            Tap("Favourite");
+            Assert.Equal((true, Color.Orange), Platform.Invoke(() => (button.IsChecked, button.BackgroundColor)));
+
+            Tap("Favourite");
+            Assert.Equal((false, Color.Navy), Platform.Invoke(() => (button.IsChecked, button.BackgroundColor)));
+        }
+
+        private static GenericPageContentView View(string title, View content) => new GenericPageContentView { Title = title, Content = content };
+
+        [Fact]
+        public void GenericPageGoesBackThroughItsContentViewsThenLeaves()
+        {
+            var pages = new PagesManager(new UnityContainer());
+            Platform.Start(() => new Application());
+            Platform.Invoke(() => pages.SetRootPage(new NavigationPage(new ContentPage { Title = "Car parks" }), false));
+            Platform.Invoke(() => pages.NavigateToPage(new GenericPage(View("Details", new Label { Text = "Rue de France 2" })), false, null, false));
+            Assert.Contains("=== Details (GenericPage) ===\nRue de France 2", Screen);
+
+            Platform.Invoke(() => pages.NavigateToContent(View("Opening hours", new Label { Text = "07:00-22:00" })));
+            Assert.Contains("=== Opening hours (GenericPage) ===\n07:00-22:00", Screen);
+
+            Platform.Invoke(() => pages.NavigateToPrevious(false, null, false));
+            Assert.Contains("=== Details (GenericPage) ===\nRue de France 2", Screen);
+
+            // Going back from the first view leaves the page.
+            Platform.Invoke(() => pages.NavigateToPrevious(false, null, false));
+            Assert.StartsWith("=== Car parks (ContentPage) ===", Screen);
+        }
+    }
+}
