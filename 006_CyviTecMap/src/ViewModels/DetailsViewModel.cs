@@ -4,6 +4,7 @@ using CyviTec.Common.Services;
 using CyviTec.Common.XForms.Enumeration;
 using CyviTec.Common.XForms.Map;
 using CyviTec.DataTransferObjects;
+using CyviTec.DataTransferObjects.DTO;
 using CyviTec.Map.Views;
 using Microsoft.Practices.Unity;
 using Xamarin.Forms;
@@ -63,6 +64,26 @@ namespace CyviTec.Map.ViewModels
         {
             HideGpsChooseAppEvent?.Invoke(this, new EventArgs());
         }
+
+        /// <summary>
+        /// The car park the page shows, as the favourites list sends it.
+        /// </summary>
+        public Parking Parking { get; private set; }
+
+        public override void LoadData(TalraNix.Infrastructure.Classes.NavigationParameters navigationParameters)
+        {
+            if (navigationParameters.Parameters.ContainsKey("ParkingsSelected"))
+            {
+                Parking = navigationParameters.Parameters["ParkingsSelected"] as Parking;
+                navigationParameters.Parameters.Remove("ParkingsSelected");
+            }
+        }
+
+        public Command OpenGpsAppCommand => new Command<OperatingSystemMapsScheme>(application =>
+        {
+            MainPageViewModel.OpenGpsApp(Parking, application);
+            HideGpsChooseAppEvent?.Invoke(this, new EventArgs());
+        });
 
         #region SWITCH IMAGE
         public delegate void SwitchImage(StateSheetParking state);

@@ -652,7 +652,7 @@ namespace CyviTec.Map.ViewModels
 
         /// <summary>
         /// Adds the car park of the resume to the signed-in user's favourites, or removes it; a user who
-        /// is not signed in is offered the login.
+        /// is not signed in is offered the P-card pop-up (sign up or log in).
         /// </summary>
         private async void FavoriteCommandExecute()
         {
@@ -683,12 +683,9 @@ namespace CyviTec.Map.ViewModels
                 }
                 else
                 {
-                    await ShellViewModel.ShowOkCancelDialog(await TranslatorManager.GetTranslation("Warning"), await TranslatorManager.GetTranslation("needLogged"), "Ok", await TranslatorManager.GetTranslation("later"), () =>
-                    {
-                        var navigationParameters = new NavigationParameters();
-                        navigationParameters.Parameters.Add("LoginRedirectKey", "RedirectToFavoriteParkings");
-                        ShellViewModel.NavigateToModulePage("CyviTec.Account.Views.LoginPage, CyviTec.Account", false, navigationParameters);
-                    });
+                    var navigationParameters = new NavigationParameters();
+                    navigationParameters.Parameters.Add("LoginRedirectKey", "RedirectToFavoriteParkings");
+                    ShellViewModel.NavigateToPage(typeof(PCardPopup), true, navigationParameters);
                 }
             });
         }
@@ -698,7 +695,16 @@ namespace CyviTec.Map.ViewModels
         /// </summary>
         private void OpenGpsAppCommandExecute(OperatingSystemMapsScheme application)
         {
-            string destination = Coordinates(new Position(ParkingSelected.latFieldAsDouble, ParkingSelected.lonFieldAsDouble));
+            OpenGpsApp(ParkingSelected, application);
+            HideGpsChooseAppEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Opens the navigation app to the car park (also from its Details page).
+        /// </summary>
+        public static void OpenGpsApp(Parking parking, OperatingSystemMapsScheme application)
+        {
+            string destination = Coordinates(new Position(parking.latFieldAsDouble, parking.lonFieldAsDouble));
             var launcher = DependencyService.Get<IThirdPartyApplicationLauncher>();
             switch (application)
             {
@@ -712,7 +718,6 @@ namespace CyviTec.Map.ViewModels
                     launcher.LaunchThirdPartyApplication(null, "http://maps.apple.com/?daddr=" + destination, "http://maps.apple.com/?daddr=" + destination);
                     break;
             }
-            HideGpsChooseAppEvent?.Invoke(this, EventArgs.Empty);
         }
 
         private void PriceSimulatorCommandExecute()

@@ -438,7 +438,7 @@ namespace CyviTec.Map.Views
                 #endregion
             });
 
-            _mapView.MapLongPressCommand = new Command<CustomMapPin>((pin) =>
+            _mapView.MapLongPressCommand = new Command<Position>((pin) =>
             {
                 this.CloseParkingResumeEventExecute(null, null);
             });
