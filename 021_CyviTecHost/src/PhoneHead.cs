@@ -40,6 +40,8 @@ namespace CyviTec.Host
             DependencyService.Register<IFireBaseAnalyticsService, AnalyticsLog>();
             DependencyService.Register<IThirdPartyApplicationLauncher, ApplicationLauncher>();
             DependencyService.Register<IPlatformSpecificUtils, PlatformUtils>();
+            DependencyService.Register<TalraNix.Map.IMapService, MapService>();
+            DependencyService.Register<TalraNix.Infrastructure.Interfaces.IDependencyInjectionContainer, DependencyInjectionContainer>();
 
             int.TryParse(Environment.GetEnvironmentVariable("CYVITEC_APP"), out var applicationIdentifier);
             var app = XamarinFormsPlatform.Platform.Start(() =>
@@ -112,6 +114,19 @@ namespace CyviTec.Host
         private class PlatformUtils : IPlatformSpecificUtils
         {
             public string GetVersion() => typeof(App).Assembly.GetName().Version.ToString(3);
+        }
+
+        /// <summary>
+        /// The car-park selection screens' own map, centred on the device's position.
+        /// </summary>
+        private class MapService : TalraNix.Map.IMapService
+        {
+            public TalraNix.Map.MapControl GetMap(CyviTec.Common.XForms.Enumeration.OperatingSystemMapsScheme scheme) => new TalraNix.Map.MapControl(MapSpan.FromCenterAndRadius(Position, Distance.FromKilometers(1)));
+        }
+
+        private class DependencyInjectionContainer : TalraNix.Infrastructure.Interfaces.IDependencyInjectionContainer
+        {
+            public Microsoft.Practices.Unity.IUnityContainer Container => TalraNix.Infrastructure.Classes.TalraNixApplication.Container;
         }
 
         #endregion

@@ -13,6 +13,7 @@ namespace CyviTec.Host
     {
         public static int Main(string[] args)
         {
+            XamarinFormsPlatform.Platform.UriOpened += uri => Console.WriteLine($"(opens {uri})");
             PhoneHead.Start(args.FirstOrDefault());
             var renderer = new ConsoleRenderer(Console.In, Console.Out);
             MapConsole.Register(renderer);

@@ -560,6 +560,7 @@ namespace CyviTec.ViewModels
                     ShellViewModel.SavePersistentPropertyAsync("NumClientKey", null, false);
                     ShellViewModel.SetApplicationProperty("Cards", null);
                     ShellViewModel.SetApplicationProperty("NumClientKey", null);
+                    ((IRaiseTranslationReady)ShellViewModel).RaiseTranslationReady();
                     ShellViewModel.NavigateToRoot(navigationParameters);
                     return;
                 }

@@ -24,7 +24,7 @@ namespace CyviTec.Views
         {
             NavigationPage.SetHasNavigationBar(this, false);
 
-            DependencyService.Get<IFireBaseAnalyticsService>().RegisterScreen("BookingPage", "CyviTec.View.BookingPage");
+            DependencyService.Get<IFireBaseAnalyticsService>().RegisterScreen("BookingPage", "CyviTec.Views.BookingPage");
 
             InitializeComponent();
 
