@@ -246,12 +246,12 @@ namespace CyviTec.Feedback.ViewModels
 
                 }
 
+                await FeedBackOperations.SendFeedback(f);
+
                 if (SendFeedbackExecuted != null)
                 {
                     SendFeedbackExecuted(this, null);
                 }
-
-                await FeedBackOperations.SendFeedback(f);
             });
         }
 

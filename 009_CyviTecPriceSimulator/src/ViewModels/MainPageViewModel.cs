@@ -430,6 +430,7 @@ namespace CyviTec.PriceSimulator.ViewModels
 
                     IsBusy = false;
                 }, true, true, null, null, null);
+                IsBusy = false;
                 
             }
         }

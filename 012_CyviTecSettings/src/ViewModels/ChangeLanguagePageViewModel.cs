@@ -79,7 +79,7 @@ namespace CyviTec.Settings.ViewModels
         {
             LoadLanguagesList();
             _language = TranslatorManager.GetLanguage();
-            SelectLanguageItem(0);
+            SelectLanguageItem(-1);
         }
 
         public void NavigatedFrom()
@@ -122,7 +122,7 @@ namespace CyviTec.Settings.ViewModels
                 }
             }
 
-            if (!found)
+            if (!found && index >= 0)
             {
                 SelectedLanguage = LanguagesList[index];
                 LanguagesList[index].IsSelected = true;
