@@ -238,7 +238,7 @@ namespace CyviTec.Account.ViewModels
                                         string title = await TranslatorManager.GetTranslation("thankYou");
                                         string message = await TranslatorManager.GetTranslation("changedCustomerInfo");
 
-                                        await IxrevoApiOperations.UpdateCustomerInfo(customer, idContract, country.ISO, token);
+                                        await IxrevoApiOperations.UpdateCustomerInfo(customer, idContract, country.ISO, ShellViewModel.GetUserToken());
 
                                         await ShellViewModel.ShowMessage(title, message, "Ok");
 
@@ -342,13 +342,13 @@ namespace CyviTec.Account.ViewModels
                                     string title = await TranslatorManager.GetTranslation("thankYou");
                                     string message = await TranslatorManager.GetTranslation("changedCustomerInfo");
 
-                                    await IxrevoApiOperations.UpdateCustomerInfo(customer, idContract, country.ISO, token);
+                                    await IxrevoApiOperations.UpdateCustomerInfo(customer, idContract, country.ISO, ShellViewModel.GetUserToken());
 
                                     await ShellViewModel.ShowMessage(title, message, "Ok");
 
                                     ShellViewModel.SetApplicationProperty("CustomerInfo", customer);
 
-                                    ShellViewModel.NavigateToPrevious();
+                                    ShellViewModel.NavigateToPrevious(false, new NavigationParameters { Parameters = { ["CustomerInfo"] = customer } });
                                 });
                             }
                             else

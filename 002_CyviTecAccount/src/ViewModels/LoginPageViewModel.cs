@@ -172,6 +172,7 @@ namespace CyviTec.Account.ViewModels
                 if (navigationParameters.Parameters.ContainsKey("LoginRedirectKey"))
                 {
                     _redirectTo = navigationParameters.Parameters["LoginRedirectKey"] as string;
+                    navigationParameters.Parameters.Remove("LoginRedirectKey");
                 }
 
                 await GetSavedIdContract();
@@ -334,8 +335,6 @@ namespace CyviTec.Account.ViewModels
                         await AccountOperations.AddAccount(account);
                     }
 
-                    await LoadFavoriteParkingList();
-
                     if (isPrivate)
                     {
                         Contract contract = await IxrevoApiOperations.GetContract(IdContract, country.ISO, token);
@@ -389,6 +388,8 @@ namespace CyviTec.Account.ViewModels
                         ShellViewModel.SavePersistentPropertyAsync("IsPrivate", false);
 
                     }
+
+                    await LoadFavoriteParkingList();
 
                     ShellViewModel.SetUserToken(token, saveToPersistent: true);
 

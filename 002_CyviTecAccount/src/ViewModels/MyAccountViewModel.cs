@@ -463,7 +463,7 @@ namespace CyviTec.Account.ViewModels
                             CustomerAddress = StringHelper.ToLowerExceptFirtLetter(_customer.individualCustomerInfo.address.street ?? "/");
                             CustomerAddress += " " + _customer.individualCustomerInfo.address.houseNumber;
 
-                            CustomerPostalCode = _customer.individualCustomerInfo.address.zipCode ?? "/ " + StringHelper.ToLowerExceptFirtLetter(_customer.individualCustomerInfo.address.city ?? "/");
+                            CustomerPostalCode = (_customer.individualCustomerInfo.address.zipCode ?? "/") + " " + StringHelper.ToLowerExceptFirtLetter(_customer.individualCustomerInfo.address.city ?? "/");
 
                             CustomerCountry = _customer.individualCustomerInfo.address.countryIso2Code ?? "/";
                         }
@@ -499,7 +499,7 @@ namespace CyviTec.Account.ViewModels
                             CustomerAddress = StringHelper.ToLowerExceptFirtLetter(_customer.companyCustomerInfo.address.street ?? "/");
                             CustomerAddress += " " + _customer.companyCustomerInfo.address.houseNumber;
 
-                            CustomerPostalCode = _customer.companyCustomerInfo.address.zipCode ?? "/ " + StringHelper.ToLowerExceptFirtLetter(_customer.companyCustomerInfo.address.city ?? "/");
+                            CustomerPostalCode = (_customer.companyCustomerInfo.address.zipCode ?? "/") + " " + StringHelper.ToLowerExceptFirtLetter(_customer.companyCustomerInfo.address.city ?? "/");
 
                             CustomerCountry = _customer.companyCustomerInfo.address.countryIso2Code ?? "/";
                         }

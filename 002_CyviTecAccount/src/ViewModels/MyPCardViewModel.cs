@@ -617,7 +617,7 @@ namespace CyviTec.Account.ViewModels
                 this.InProgressServices = new ObservableCollection<Service>();
 
                 this._paymentTransactions = await IxrevoApiOperations.GetPaymentTransactions(this._contractId,
-                    _country?.ISO, StartDate, EndDate, this._token);
+                    _country?.ISO, StartDate, EndDate, ShellViewModel.GetUserToken(true));
 
                 TransactionsLoading = false;
 
@@ -667,7 +667,7 @@ namespace CyviTec.Account.ViewModels
                     }
                 }
 
-                DisplayedServices = InProgressServices;
+                DisplayedServices = WaitingServices;
                 SetTextButtons(false, true, false, false);
 
             });
@@ -675,7 +675,7 @@ namespace CyviTec.Account.ViewModels
             CallAuthorizedService(async () =>
             {
                 var loyaltiesServiceResult = await IxrevoApiOperations.GetLoyalties(this._contractId,
-                    _country?.ISO, this._token);
+                    _country?.ISO, ShellViewModel.GetUserToken(true));
 
                 LoyaltiesList = new ObservableCollection<Loyalty>(loyaltiesServiceResult);
 
@@ -700,7 +700,7 @@ namespace CyviTec.Account.ViewModels
                 if (pcardNumber == null)
                     pcardNumber = await ShellViewModel.LoadPersistentPropertyAsync<string>("NumPCardKey");
 
-                _invoicesList = await IxrevoApiOperations.GetInvoices(clientNumber, pcardNumber, _country.ISO, _token);
+                _invoicesList = await IxrevoApiOperations.GetInvoices(clientNumber, pcardNumber, _country.ISO, ShellViewModel.GetUserToken(true));
 
                 SetInvoices(true);
             });
@@ -710,7 +710,6 @@ namespace CyviTec.Account.ViewModels
         {
             if (_invoicesList != null)
             {
-                TotalDebit = 0;
                 List<InvoiceItem> invoices = new List<InvoiceItem>();
                 int i = 0;
                 do
@@ -723,6 +722,7 @@ namespace CyviTec.Account.ViewModels
                         DateTime dt = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
                         StartDate = dt.AddMonths(-i);
                     }
+                    TotalDebit = 0;
 
                     foreach (var invoiceItem in _invoicesList)
                     {

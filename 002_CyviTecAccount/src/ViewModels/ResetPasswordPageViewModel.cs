@@ -232,6 +232,9 @@ namespace CyviTec.Account.ViewModels
 
                     ShellViewModel.SavePersistentPropertyAsync("Password", Password);
 
+                    ShellViewModel.SetApplicationProperty("IsPrivate", true);
+                    ShellViewModel.SavePersistentPropertyAsync("IsPrivate", true);
+
                     ShellViewModel.SetUserToken(token);
 
 
@@ -265,6 +268,7 @@ namespace CyviTec.Account.ViewModels
                     ShellViewModel.SetApplicationProperty("PaymentInfoKey", paymentInfo);
 
                     ((IUserInfosViewModel)ShellViewModel).LoggedIn = true;
+                    ((IRaiseTranslationReady)ShellViewModel).RaiseTranslationReady();
 
                     ShellViewModel.NavigateToPage(typeof(Views.MyPCardPage), false, null, false);
                 }

@@ -213,7 +213,7 @@ namespace CyviTec.Account.Views
                                 break;
                             case 7:
                                 customerInfoLabel.Text = TranslatorManager.GetTranslation("contactPersonTitle").Result;
-                                customerInfoEntry.SetBinding(ExtendedEntry.TextProperty, new Binding("CustomerContactPersonEmail"));
+                                customerInfoEntry.SetBinding(ExtendedEntry.TextProperty, new Binding("CustomerContactPersonTitle"));
                                 break;
                             case 8:
                                 customerInfoLabel.Text = TranslatorManager.GetTranslation("contactPersonEmail").Result;

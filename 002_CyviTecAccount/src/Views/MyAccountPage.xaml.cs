@@ -169,22 +169,22 @@ namespace CyviTec.Account.Views
                             break;
                         case 1:
                             labelType.Text = Common.XForms.Classes.TranslatorManager.GetTranslation("language").Result;
-                            valueLabel.SetBinding(Label.TextProperty, "CustomerCompanyLanguage");
+                            valueLabel.SetBinding(Label.TextProperty, "CustomerLanguage");
                             break;
 
                         case 2:
                             labelType.Text = Common.XForms.Classes.TranslatorManager.GetTranslation("address").Result;
-                            valueLabel.SetBinding(Label.TextProperty, "CustomerCompanyAddress");
+                            valueLabel.SetBinding(Label.TextProperty, "CustomerAddress");
                             break;
 
                         case 3:
                             labelType.Text = Common.XForms.Classes.TranslatorManager.GetTranslation("postalCode").Result;
-                            valueLabel.SetBinding(Label.TextProperty, "CustomerCompanyPostalCode");
+                            valueLabel.SetBinding(Label.TextProperty, "CustomerPostalCode");
                             break;
 
                         case 4:
                             labelType.Text = Common.XForms.Classes.TranslatorManager.GetTranslation("country").Result;
-                            valueLabel.SetBinding(Label.TextProperty, "CustomerCompanyCountry");
+                            valueLabel.SetBinding(Label.TextProperty, "CustomerCountry");
                             break;
 
                         case 5:

@@ -36,6 +36,20 @@ namespace CyviTec.Tests.Controls
 
         private string Screen => _renderer.Screen();
 
+        /// <summary>
+        /// The screen once it is ready: the circular menu shows and hides its items after delays.
+        /// </summary>
+        private string ScreenWhen(Func<string, bool> ready)
+        {
+            string screen = Screen;
+            for (int tries = 0; !ready(screen) && tries < 50; tries++)
+            {
+                System.Threading.Thread.Sleep(100);
+                screen = Screen;
+            }
+            return screen;
+        }
+
         private void Tap(string text) => _renderer.Do("tap " + NumberOf(text));
 
         private int NumberOf(string text)
@@ -140,7 +154,7 @@ namespace CyviTec.Tests.Controls
             Assert.DoesNotContain("Directions", Screen);
 
             Tap("Actions");
-            Assert.Contains("tap Directions", Screen);
+            Assert.Contains("tap Directions", ScreenWhen(screen => screen.Contains("Directions")));
             var item = Platform.Invoke(() => menu.Descendants().OfType<FeedbackButton>().First(button => button.BindingContext is string));
             Assert.Equal((-80.0, 0.0), (item.TranslationX, Math.Round(item.TranslationY, 6)));
 
@@ -148,7 +162,7 @@ namespace CyviTec.Tests.Controls
             Assert.Equal(new object[] { "Directions" }, chosen);
 
             Tap("Actions");
-            Assert.DoesNotContain("Directions", Screen);
+            Assert.DoesNotContain("Directions", ScreenWhen(screen => !screen.Contains("Directions")));
             Assert.Equal(_errors, Platform.Errors.Count);
         }
 
