@@ -26,6 +26,7 @@ namespace CyviTec.Host
     public static class PhoneHead
     {
         private static readonly HashSet<TKCustomMap> _locatedMaps = new HashSet<TKCustomMap>();
+        private static bool _gpsStarted;
 
         /// <summary>
         /// The device's position, as its GPS would give it.
@@ -54,7 +55,11 @@ namespace CyviTec.Host
             {
                 XamarinFormsPlatform.Platform.Invoke(() => app.SendOnAppLinkRequestReceived(new Uri(appLink)));
             }
-            XamarinFormsPlatform.Platform.Invoke(() => Device.StartTimer(TimeSpan.FromMilliseconds(500), LocateUser));
+            if (!_gpsStarted)
+            {
+                _gpsStarted = true;
+                XamarinFormsPlatform.Platform.Invoke(() => Device.StartTimer(TimeSpan.FromMilliseconds(500), LocateUser));
+            }
             return app;
         }
 

@@ -76,7 +76,7 @@ namespace XamarinFormsPlatform
                 _output.WriteLine("> " + line);
                 try
                 {
-                    Platform.Invoke(() => Execute(line));
+                    Perform(line);
                 }
                 catch (Exception e)
                 {
@@ -101,7 +101,25 @@ namespace XamarinFormsPlatform
         /// <summary>
         /// Runs one command as the user types it; an error is thrown.
         /// </summary>
-        public void Do(string line) => Platform.Invoke(() => Execute(line.Trim()));
+        public void Do(string line) => Perform(line.Trim());
+
+        /// <summary>
+        /// A user who types or picks into a field touches it first and goes on a moment later, once
+        /// the page has reacted to the focus.
+        /// </summary>
+        private void Perform(string line)
+        {
+            string[] words = line.Split(' ');
+            if (words.Length > 1 && (words[0] == "type" || words[0] == "pick" || words[0] == "date" || words[0] == "time")
+                && int.TryParse(words[1], out int number) && number >= 1 && number <= _shownTargets.Count
+                && _shownTargets[number - 1] is VisualElement field)
+            {
+                Platform.Invoke(() => Platform.SetFocus(field, true));
+                Thread.Sleep(300);
+                Platform.WaitIdle(150, 5000);
+            }
+            Platform.Invoke(() => Execute(line));
+        }
 
         /// <summary>
         /// Writes a line of the screen being printed.
