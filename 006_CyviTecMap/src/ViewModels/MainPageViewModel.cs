@@ -337,7 +337,24 @@ namespace CyviTec.Map.ViewModels
                     ShowPcardQr(parameters["NumPCardKey"] as string);
                     parameters.Remove("NumPCardKey");
                 }
+                if (parameters.ContainsKey("MustReloadData"))
+                {
+                    parameters.Remove("MustReloadData");
+                    parameters.Remove("BackFromSettings");
+                    ReloadData();
+                }
             });
+        }
+
+        /// <summary>
+        /// Back from a change of language or country in the settings: the texts, car parks and news
+        /// are loaded again for it.
+        /// </summary>
+        private async void ReloadData()
+        {
+            SearchBarPlaceholder = await TranslatorManager.GetTranslation("searchParking");
+            SetParkings(await _parkingManager.GetData(true));
+            SetNews(await _newsManager.GetData(true));
         }
 
         #endregion

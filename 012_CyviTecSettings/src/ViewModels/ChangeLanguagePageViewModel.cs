@@ -162,6 +162,7 @@ namespace CyviTec.Settings.ViewModels
                     param.Parameters.Add("MustReloadData", true);
                     param.Parameters.Add("BackFromSettings", true);
 
+                    ((CyviTec.Common.XForms.Interfaces.IRaiseTranslationReady)ShellViewModel).RaiseTranslationReady();
                     ShellViewModel.NavigateToRoot(param);
                 }
             }

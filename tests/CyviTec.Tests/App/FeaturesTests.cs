@@ -215,7 +215,9 @@ namespace CyviTec.Tests.App
             user.Tap("Français");
             user.WaitFor("Français | ✓");
             user.Tap("CONFIRM");
-            user.WaitFor("pin 101");
+            user.WaitFor("Rechercher un parking");   // the map and the menu follow the new language at once
+            user.Do("menu");
+            user.WaitFor("Réglages");
             Wait(() => (string)Registration(guid)["Language"] == "FR");
 
             var returning = new User(returning: true);
