@@ -20,8 +20,6 @@ namespace CyviTec.Host
     {
         public static void Register(ConsoleRenderer renderer)
         {
-            // A panel slid down by its own height or more (the car park's closed resume) is off the screen.
-            renderer.Printers.Add(element => element is VisualElement panel && panel.HeightRequest > 0 && panel.TranslationY >= panel.HeightRequest);
             renderer.Printers.Add(element =>
             {
                 if (!(element is TKCustomMap map))

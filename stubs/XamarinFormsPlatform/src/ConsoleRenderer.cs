@@ -185,7 +185,7 @@ namespace XamarinFormsPlatform
         /// </summary>
         public void Walk(Element element)
         {
-            if (element is VisualElement visualElement && !visualElement.IsVisible || _described.Contains(element))
+            if (element is VisualElement visualElement && (!visualElement.IsVisible || OffScreen(visualElement)) || _described.Contains(element))
                 return;
             if (Printers.Any(printer => printer(element)))
                 return;
@@ -234,6 +234,10 @@ namespace XamarinFormsPlatform
                 case ItemsView itemsView:
                     PrintItems(itemsView);
                     return;
+                case Image image when !IsTappable(image):
+                    if (image.Source != null)
+                        Line(Source(image.Source));
+                    return;
                 case Label label when !IsTappable(label):
                     if (!string.IsNullOrEmpty(Text(label)))
                         Line(Text(label));
@@ -274,6 +278,9 @@ namespace XamarinFormsPlatform
 
         private void Item(Element content, Action tap, bool selected)
         {
+            // An item whose view takes taps itself gets them too.
+            if (content is View view && IsTappable(view))
+                tap += () => Tap(view);
             Line($"[{Number(tap)}] item{(selected ? "*" : "")} {Describe(content)}");
             _indent += "    ";
             Walk(content);
@@ -304,6 +311,15 @@ namespace XamarinFormsPlatform
             }
             Collect(root);
             return texts.Count > 0 ? string.Join(" | ", texts) : root.GetType().Name;
+        }
+
+        /// <summary>
+        /// Slid out of view, as the app hides its panels: moved down by the screen's height or by its own.
+        /// </summary>
+        private static bool OffScreen(VisualElement element)
+        {
+            double height = Math.Max(element.HeightRequest, element.Height);
+            return element.TranslationY > 0 && (element.TranslationY >= Device.Info.ScaledScreenSize.Height || height > 0 && element.TranslationY >= height);
         }
 
         private static bool IsControl(Element element) => element is Button || element is ImageButton || element is InputView
