@@ -316,6 +316,7 @@ namespace CyviTec.Tests.App
         private static User OnMap(string country = "Belgium", int applicationIdentifier = 0)
         {
             var user = User.OnMainScreen(country, applicationIdentifier);
+            user.WaitFor(Centre(PhoneHead.Position));   // the GPS fix
             user.Tap("image close.png");
             Gone(user, "news.example");
             return user;
