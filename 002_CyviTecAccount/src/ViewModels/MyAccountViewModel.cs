@@ -287,6 +287,7 @@ namespace CyviTec.Account.ViewModels
             {
                 ShellViewModel.SetUserToken(null);
                 (ShellViewModel as IUserInfosViewModel).LoggedIn = false;
+                (ShellViewModel as IRaiseTranslationReady).RaiseTranslationReady();
                 await ShellViewModel.SavePersistentPropertyAsync("IdContract", null);
                 await ShellViewModel.SavePersistentPropertyAsync("Password", null);
                 await ShellViewModel.SavePersistentPropertyAsync("NumClientKey", null);

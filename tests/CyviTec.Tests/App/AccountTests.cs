@@ -171,6 +171,8 @@ namespace CyviTec.Tests.App
             Assert.Null(User.Shell.LoadPersistentPropertyAsync<string>("Password").Result);
             Assert.False(((IUserInfosViewModel)User.Shell).LoggedIn);
             user.WaitFor("pin ");
+            user.Do("menu");
+            Assert.DoesNotContain("Log out", user.WaitFor("Settings"));
         }
 
         [Fact]
