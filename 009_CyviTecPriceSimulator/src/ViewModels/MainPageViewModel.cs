@@ -34,7 +34,7 @@ namespace CyviTec.PriceSimulator.ViewModels
             get { return _arrivalDate; }
             set
             {
-                SetField(ref _arrivalDate, value, "ArrivalDate");
+                SetField(ref _arrivalDate, value.Date.Add(ArrivalTime), "ArrivalDate");
                 ArrivalDateStr = ArrivalDate.ToString("MMM dd");
                 ArrivalDateFontSize = 26;
             }
@@ -55,7 +55,6 @@ namespace CyviTec.PriceSimulator.ViewModels
             {
                 SetField(ref _arrivalTime, value, "ArrivalTime");
                 ArrivalDate = new DateTime(ArrivalDate.Year, ArrivalDate.Month, ArrivalDate.Day);
-                ArrivalDate = ArrivalDate.Add(value);
                 ArrivalTimeStr = ArrivalDate.ToString("HH:mm");
                 ArrivalTimeFontSize = 35;
             }
@@ -74,7 +73,7 @@ namespace CyviTec.PriceSimulator.ViewModels
             get { return _departureDate; }
             set
             {
-                SetField(ref _departureDate, value, "DepartureDate");
+                SetField(ref _departureDate, value.Date.Add(DepartureTime), "DepartureDate");
                 DepartureDateStr = DepartureDate.ToString("MMM dd");
                 DepartureDateFontSize = 26;
             }
@@ -95,7 +94,6 @@ namespace CyviTec.PriceSimulator.ViewModels
             {
                 SetField(ref _departureTime, value, "DepartureTime");
                 DepartureDate = new DateTime(DepartureDate.Year, DepartureDate.Month, DepartureDate.Day);
-                DepartureDate = DepartureDate.Add(value);
                 DepartureTimeStr = DepartureDate.ToString("HH:mm");
                 DepartureTimeFontSize = 35;
             }

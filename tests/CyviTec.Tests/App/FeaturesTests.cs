@@ -77,16 +77,17 @@ namespace CyviTec.Tests.App
             user.Tap("| Gare du Midi");
             string tomorrow = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
             int[] dates = Numbers(user, "] date "), times = Numbers(user, "] time ");
+            user.Do($"time {times[0]} 10:00");   // a date picked after the time keeps the time
             user.Do($"date {dates[0]} {tomorrow}");
-            user.Do($"time {times[0]} 10:00");
             user.Do($"date {dates[1]} {tomorrow}");
             user.Do($"time {times[1]} 09:00");
             user.Tap("ESTIMATED PRICE");
             user.WaitFor("The departure must be after the arrival");
             user.Answer("ok");
             user.Do($"time {times[1]} 13:30");
+            user.Do($"date {dates[1]} {DateTime.Today.AddDays(2):yyyy-MM-dd}");
             user.Tap("ESTIMATED PRICE");
-            Assert.Matches(@"Gare du Midi\s+10[.,]0 €", user.WaitFor(" €"));   // 4 started hours at 2.50
+            Assert.Matches(@"Gare du Midi\s+28[.,]0 €", user.WaitFor(" €"));   // a day at 18.00 and 4 started hours at 2.50
 
             user.Tap("button PRICE SIMULATOR");
             user.Tap("tap Gare du Midi");
