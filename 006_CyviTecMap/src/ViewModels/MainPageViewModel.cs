@@ -469,7 +469,7 @@ namespace CyviTec.Map.ViewModels
 
         private void SetNews(IList<News> news)
         {
-            if (news == null || news.Count == 0)
+            if (news == null)
             {
                 return;
             }
@@ -478,7 +478,13 @@ namespace CyviTec.Map.ViewModels
             {
                 item.Height = (width - 20) / (item.Ratio == 0 ? 1 : item.Ratio);
             }
-            NewsList = new ObservableCollection<News>(news);
+            // The page builds its news strip once, on this collection: it follows the language and country.
+            NewsList = NewsList ?? new ObservableCollection<News>();
+            NewsList.Clear();
+            foreach (News item in news)
+            {
+                NewsList.Add(item);
+            }
             RaiseNewsReady();
         }
 

@@ -201,6 +201,7 @@ namespace CyviTec.Tests.App
             user.Tap("button Spain");
             user.Tap("button Confirm");
             user.WaitFor("pin 101");
+            Wait(() => !user.Screen.Contains("news.example"));   // Spain has no news for the map's strip
             Assert.Null(User.Shell.GetUserToken());
             Wait(() => (string)Registration(guid)["Country"] == "ES");
             user.Do("menu");

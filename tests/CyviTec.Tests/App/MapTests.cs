@@ -248,6 +248,12 @@ namespace CyviTec.Tests.App
             var user = User.OnMainScreen();
             var news = user.WaitFor("item* image https://news.example/img/3.jpg");
             Assert.DoesNotContain("img/1.jpg", news);   // French news
+            user.Do("menu");   // the strip follows a change of country
+            user.Tap("button Settings");
+            user.Tap("belgium.png");
+            user.Tap("button Netherlands");
+            user.Tap("button Confirm");
+            Assert.DoesNotContain("img/3.jpg", user.WaitFor("image https://news.example/img/9.jpg"));
             user.Tap("image close.png");
             Gone(user, "news.example");
         }
