@@ -97,7 +97,24 @@ namespace CyviTec.Map.ViewModels
 
         public MainPageModel Model { get; } = new MainPageModel();
 
-        public Position UserPosition { get; set; }
+        private Position _userPosition;
+        /// <summary>
+        /// The device's position (the first car park's until the GPS gives one): the car parks' distances
+        /// and the order of ParkingList follow it.
+        /// </summary>
+        public Position UserPosition
+        {
+            get { return _userPosition; }
+            set
+            {
+                _userPosition = value;
+                if (_parkings != null && ParkingList != null)
+                {
+                    ParkingPropertiesHelper.AddParkingProperties(_parkings, value, ShellViewModel.GetApplicationIdentifier() == ApplicationIdentifier.Miritor);
+                    ParkingList = new ObservableCollection<Parking>(ParkingList.OrderBy(p => p.DistanceParkingAsDouble));
+                }
+            }
+        }
 
         /// <summary>
         /// The car parks on the map: those that pass the filters of the filter page, nearest first.

@@ -244,6 +244,7 @@ namespace CyviTec.Tests.App
             try
             {
                 var user = User.OnMainScreen();
+                user.WaitFor(FormattableString.Invariant($"map centred on {Host.PhoneHead.Position.Latitude:0.####},{Host.PhoneHead.Position.Longitude:0.####}"));   // the GPS fix
                 user.Do("menu");
                 user.Tap("button My favourite car parks");
                 user.WaitFor("You have no favourite car parks yet");
@@ -256,7 +257,7 @@ namespace CyviTec.Tests.App
                 user.Type("Password", "Secret-1");
                 user.Tap("tap SIGN IN");
                 WaitForPage("MyFavoriteParkings");
-                Assert.Matches(@"Grand-Place \| Rue du Marché aux Herbes 1 \| [\d.]+ km", user.WaitFor("Groenplaats | Groenplaats 1 |"));
+                Assert.Matches(@"Grand-Place \| Rue du Marché aux Herbes 1 \| 0\.\d+ km", user.WaitFor("Groenplaats | Groenplaats 1 |"));   // from the GPS fix, not from the first car park
 
                 user.Tap("button Edit");
                 user.WaitFor("button Delete");
