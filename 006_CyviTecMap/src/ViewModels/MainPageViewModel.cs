@@ -683,7 +683,9 @@ namespace CyviTec.Map.ViewModels
             {
                 HideRoutesEvent?.Invoke(this, EventArgs.Empty);
             }
-            if (item is Parking parking)
+            // A place shows the resume of its closest car park.
+            Parking parking = item as Parking ?? (item is PointOfInterest place ? FindClosestParkingPositionFromPosition(new Position(place.geometry.location.lat, place.geometry.location.lng)) : null);
+            if (parking != null)
             {
                 ShowPriceSimulator = parking.countryField?.codeField == "BE";
             }

@@ -748,33 +748,7 @@ namespace CyviTec.Map.Views
             MainPageViewModel vmMainPage = ViewModel as MainPageViewModel;
             if (!pinSelected.ID.Equals("ID_POI")) // ID for POI (Point Of interest)
             {
-                #region  Reset the last pin arrow icon
-                if (_previousPinSelected != null)
-                {
-                    string previousPinName;
-                    if (_previousPinSelected.HasSavedLocationCar)
-                    {
-                        previousPinName = "parkingGreen";
-                    }
-                    else if (!_previousPinSelected.HasSpecificImage)
-                    {
-                        previousPinName = "parkingpin";
-                    }
-                    else
-                    {
-                        previousPinName = "parkingRed";
-                    }
-                    if (_previousPinSelected.Image.ToString().Contains("db"))
-                    {
-                        previousPinName += "_db";
-                    }
-                    if (_previousPinSelected.Image.ToString().Contains("pcard"))
-                    {
-                        previousPinName += "_pcard";
-                    }
-                    _previousPinSelected.Image = previousPinName;
-                }
-                #endregion
+                ResetPreviousPinIcon();
                 #region Get parking selected information
                 Parking parkingselected = vmMainPage.ParkingList.FirstOrDefault(x => x.idField == pinSelected.ID);
                 #endregion
@@ -831,6 +805,40 @@ namespace CyviTec.Map.Views
         }
 
         /// <summary>
+        /// Gives the pin selected before its own icon back.
+        /// </summary>
+        private void ResetPreviousPinIcon()
+        {
+            #region  Reset the last pin arrow icon
+            if (_previousPinSelected != null)
+            {
+                string previousPinName;
+                if (_previousPinSelected.HasSavedLocationCar)
+                {
+                    previousPinName = "parkingGreen";
+                }
+                else if (!_previousPinSelected.HasSpecificImage)
+                {
+                    previousPinName = "parkingpin";
+                }
+                else
+                {
+                    previousPinName = "parkingRed";
+                }
+                if (_previousPinSelected.Image.ToString().Contains("db"))
+                {
+                    previousPinName += "_db";
+                }
+                if (_previousPinSelected.Image.ToString().Contains("pcard"))
+                {
+                    previousPinName += "_pcard";
+                }
+                _previousPinSelected.Image = previousPinName;
+            }
+            #endregion
+        }
+
+        /// <summary>
         /// Set Paring for the textfield udpate ith parkingselectedCopy and con parkingselectedCopy
         /// </summary>
         /// <param name="parkingselectedCopy"></param>
@@ -839,6 +847,7 @@ namespace CyviTec.Map.Views
             MainPageViewModel vmMainPage = ViewModel as MainPageViewModel;
             if (parkingselectedCopy != null)
             {
+                ResetPreviousPinIcon();
                 #region Change icon of pin selected
                 //Change icon of pin selected
                 if (changeParkingSelectedIcon)

@@ -82,6 +82,7 @@ namespace CyviTec.Tests.App
             Assert.Contains("button Price simulator", user.WaitFor("Avenue Fonsny 47, 1060 Brussels"));
             user.Tap("image close.png");
 
+            user.Do("pin 201");     // its resume open while a place is chosen
             user.Tap("tap BoxView");
             user.Type("(Search a car park)", "Monnaie");
             user.Tap("Théâtre de la Monnaie");
@@ -89,6 +90,8 @@ namespace CyviTec.Tests.App
             Assert.Contains("route 50.8476,4.354 -> 50.8497,4.3537", route);
             Assert.Contains("pin ID_POI: Théâtre de la Monnaie", route);
             Assert.Contains("Grand-Place\n3 mins", route);
+            Assert.Contains("button Price simulator", route);   // Grand-Place is Belgian
+            Assert.DoesNotContain(Pins(route), p => p.Contains("Selected"));   // pin 201 has its own icon back
             user.Tap("button Hide the route");
             Gone(user, "route 50.");
             Assert.DoesNotContain("ID_POI", user.Screen);
