@@ -94,7 +94,7 @@ namespace CyviTec.Backend
                 WithContract(contracts, countryCode, id, c => Results.Json(new
                 {
                     paymentTransactions = c["paymentTransactions"].AsArray()
-                        .Where(t => (DateTime)t["datePayment"] >= startDate && (DateTime)t["datePayment"] <= endDate)
+                        .Where(t => (DateTime)t["datePayment"] >= startDate && ((DateTime)t["datePayment"]).Date <= endDate.Date)
                         .Select(t => t.DeepClone()).ToList()
                 })));
 

@@ -728,7 +728,7 @@ namespace CyviTec.Account.ViewModels
                     {
                         if (invoiceItem.DateIn.CompareTo(StartDate) >= 0)
                         {
-                            if (invoiceItem.DateIn.CompareTo(EndDate) <= 0)
+                            if (invoiceItem.DateIn.Date.CompareTo(EndDate.Date) <= 0)
                             {
                                 TotalDebit += invoiceItem.Amount;
                                 invoices.Add(invoiceItem);

@@ -42,8 +42,9 @@ namespace CyviTec.Tests.App
             Assert.Equal("DirectDebit", ((PaymentInfo)User.Shell.GetApplicationProperty("PaymentInfoKey")).paymentMethod);
             Assert.Equal(new[] { "Grand-Place", "Groenplaats" }, Favourites());
 
-            // December: the highlighted tab, Waiting, lists the waiting services; nothing paid.
-            Dates(user, "2026-12-01", "2026-12-31");
+            // December to the 5th, its payment of 08:00 included: the highlighted tab, Waiting, lists the
+            // waiting services; nothing paid.
+            Dates(user, "2026-12-01", "2026-12-05");
             var december = WaitForTotal(user, "0.00", "Gare du Midi");
             Assert.Contains("Grand-Place | Parking | 05/12/2026 | 03/12/2026 14:00 | 03/12/2026 15:20 | 7000100010001001 | 5.90", december);
             Assert.DoesNotContain("Opéra", december);
@@ -83,7 +84,7 @@ namespace CyviTec.Tests.App
             Dates(user, "2026-10-01", "2026-12-31");
             var autumn = WaitForTotal(user, "24.40", "INV-9001");
             Assert.Equal(new[] { "INV-9002", "INV-9001" }, Items(autumn).Select(i => i.Split(" | ").Last()));
-            Dates(user, "2026-11-01", "2026-12-31");
+            Dates(user, "2026-11-18", "2026-11-18");   // one day, its invoice of 09:00 included
             Assert.DoesNotContain("INV-9001", WaitForTotal(user, "6.40", "INV-9002"));
 
             var returning = new User(returning: true);
