@@ -683,9 +683,7 @@ namespace CyviTec.Map.ViewModels
             {
                 HideRoutesEvent?.Invoke(this, EventArgs.Empty);
             }
-            // A place shows the resume of its closest car park.
-            Parking parking = item as Parking ?? (item is PointOfInterest place ? FindClosestParkingPositionFromPosition(new Position(place.geometry.location.lat, place.geometry.location.lng)) : null);
-            if (parking != null)
+            if (item is Parking parking)
             {
                 ShowPriceSimulator = parking.countryField?.codeField == "BE";
             }

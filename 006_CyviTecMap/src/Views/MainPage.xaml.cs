@@ -689,31 +689,7 @@ namespace CyviTec.Map.Views
         {
             HideParkingResume();
             //Reset state of the precedent pin if a parking was selected
-            if (_previousPinSelected != null)
-            {
-                string previousPinName;
-                if (_previousPinSelected.HasSavedLocationCar)
-                {
-                    previousPinName = "parkingGreen";
-                }
-                else if (!_previousPinSelected.HasSpecificImage)
-                {
-                    previousPinName = "parkingpin";
-                }
-                else
-                {
-                    previousPinName = "parkingRed";
-                }
-                if (_previousPinSelected.Image.ToString().Contains("db"))
-                {
-                    previousPinName += "_db";
-                }
-                if (_previousPinSelected.Image.ToString().Contains("pcard"))
-                {
-                    previousPinName += "_pcard";
-                }
-                _previousPinSelected.Image = previousPinName;
-            }
+            ResetPreviousPinIcon();
             _mapView.SelectedPin = null;
         }
 
@@ -990,6 +966,7 @@ namespace CyviTec.Map.Views
                     //Find the closest parking from POI (Point Of Interest)
                     _closestParking = vmMainPage.FindClosestParkingPositionFromPosition(positionPointOfInterest);
                     vmMainPage.ParkingShowingRoute = _closestParking;
+                    vmMainPage.ShowPriceSimulator = _closestParking.countryField?.codeField == "BE";
                     //Instantiate the pin to show the closest parking
                     CustomMapPin pinselected = _customsPins.FirstOrDefault(x => x.ID.Equals(_closestParking.idField));
                     if (pinselected == null)
