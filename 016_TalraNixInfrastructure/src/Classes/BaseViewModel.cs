@@ -269,14 +269,14 @@ namespace TalraNix.Infrastructure.Classes
             // Call service in a function to handle JWT Expired
             try
             {
+                SetIsBusy(true);
+                ShellViewModel.SetIsBusy(true);
+
                 if (mustCheckConnection && !ShellViewModel.ConnectivityService.IsConnected())
                 {
                     await ShellViewModel.ShowMessage("No connection", "Please check your internet connection!", "Ok");
                     return;
                 }
-
-                SetIsBusy(true);
-                ShellViewModel.SetIsBusy(true);
 
                 await serviceCall();
             }

@@ -370,7 +370,7 @@ namespace TalraNix.Infrastructure.Classes
 				if (parameters != null)
 					_container.RegisterInstance(parameters);
 
-				GenericPage genericPage = NavigationPage.CurrentPage as GenericPage;
+				GenericPage genericPage = CurrentPage as GenericPage;
 				var nextView = content;
 
 				if (nextView != null)
@@ -385,7 +385,7 @@ namespace TalraNix.Infrastructure.Classes
 								if (genericPageContentView.BindingContext is INavigated viewModel)
 									viewModel.NavigatedFrom();
 							}
-							await genericPage.Navigate(nextView).ConfigureAwait(false);
+							await genericPage.Navigate(nextView);
 
 							if (nextView.BindingContext is INavigated model)
 								model.NavigatedTo(parameters);

@@ -168,7 +168,7 @@ namespace TalraNix.Infrastructure.Classes
                     {
                         PagesManager.NavigationPage.Navigation.RemovePage(page);
 
-                        if (PagesManager.CurrentPage.BindingContext is INavigated context)
+                        if (page.BindingContext is INavigated context)
                         {
                             context.NavigatedFrom();
                         }
@@ -368,7 +368,7 @@ namespace TalraNix.Infrastructure.Classes
             string token = GetApplicationProperty("UserToken") as string;
             if (string.IsNullOrEmpty(token) && checkPersistentIfNull)
             {
-                token = LoadPersistentPropertyAsync<string>("UserToken").Result;
+                token = Task.Run(() => LoadPersistentPropertyAsync<string>("UserToken")).Result;
                 SetApplicationProperty("UserToken", token);
             }
             return token;
@@ -511,7 +511,7 @@ namespace TalraNix.Infrastructure.Classes
 
         public virtual Task CheckValidity()
         {
-            return null;
+            return Task.CompletedTask;
         }
 
         public virtual Task<Communication.Models.LoginIdentityServiceResult> RefreshTokenAsync()

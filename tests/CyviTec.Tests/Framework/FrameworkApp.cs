@@ -55,18 +55,29 @@ namespace CyviTec.Tests.Framework
         public override void ActionServiceException(ServiceException ex) => Handled.Add("service: " + ex.Message);
         public override void ActionUnHandledException(Exception ex) => Handled.Add("unhandled: " + ex.Message);
         public override Task<LoginIdentityServiceResult> RefreshTokenAsync() => Refresh();
+
+        // A storage that answers later, as a file does.
+        public override async Task<T> LoadPersistentPropertyAsync<T>(string key, T defaultValue = default, bool mustDecrypt = false)
+        {
+            await Task.Yield();
+            return await base.LoadPersistentPropertyAsync(key, defaultValue, mustDecrypt);
+        }
     }
 
     public class TestViewModel : BaseViewModel
     {
         public List<string> Navigations = new List<string>();
+        public bool NavigatedOffUiThread;
 
         public TestViewModel(IUnityContainer container, IShellViewModel shellViewModel) : base(container, shellViewModel) { }
 
         public override void LoadData(NavigationParameters navigationParameters) { }
 
-        public override void NavigatedTo(NavigationParameters navigationParameters) =>
+        public override void NavigatedTo(NavigationParameters navigationParameters)
+        {
+            NavigatedOffUiThread |= System.Threading.Thread.CurrentThread != XamarinFormsPlatform.Platform.UiThread;
             Navigations.Add("to " + string.Join(",", navigationParameters.Parameters.Keys));
+        }
 
         public override void NavigatedFrom() => Navigations.Add("from");
     }

@@ -15,6 +15,7 @@ using TalraNix.Communication.Models;
 using TalraNix.Core.Classes;
 using TalraNix.Core.Interfaces;
 using TalraNix.Infrastructure.Classes;
+using TalraNix.UI.CustomControls;
 using Xamarin.Forms;
 using Xunit;
 using Platform = XamarinFormsPlatform.Platform;
@@ -143,6 +144,22 @@ namespace CyviTec.Tests.Framework
         }
 
         [Fact]
+        public void ContentViewIsNavigatedToOnTheUiThreadInAPageWithoutNavigationBar()
+        {
+            var viewModel = Platform.Invoke(() => CurrentViewModel);
+            Platform.Invoke(() => Shell.SetRootPage(new GenericPage(new GenericPageContentView { Title = "Details" }), false));
+            Platform.WaitIdle();
+
+            var parameters = new NavigationParameters();
+            parameters.Parameters.Add("Hours", 1);
+            Platform.Invoke(() => Shell.NavigateToContent(new GenericPageContentView { Title = "Opening hours", BindingContext = viewModel }, parameters));
+            Platform.WaitIdle();
+            Assert.Equal("Opening hours", Platform.CurrentPage.Title);
+            Assert.Equal("to Hours", viewModel.Navigations[viewModel.Navigations.Count - 1]);
+            Assert.False(viewModel.NavigatedOffUiThread);
+        }
+
+        [Fact]
         public async Task CallAuthorizedServiceCountsBusyRetriesAfterRefreshAndRoutesErrors()
         {
             await Platform.InvokeAsync(async () =>
@@ -178,6 +195,43 @@ namespace CyviTec.Tests.Framework
             });
             Platform.WaitIdle();
             Assert.Equal(new[] { "login", "service: refused", "unhandled: bug", "no connection" }, Shell.Handled);
+        }
+
+        [Fact]
+        public void CallServiceWithoutConnectionLeavesAnotherCallBusy()
+        {
+            Platform.AlertHandler = alert => "ok";
+            try
+            {
+                var viewModel = Platform.Invoke(() => CurrentViewModel);
+                Connectivity.Connected = false;
+#pragma warning disable CS0618
+                Platform.Invoke(() => { viewModel.SetIsBusy(true); viewModel.CallService(() => Task.CompletedTask); });
+#pragma warning restore CS0618
+                Platform.WaitIdle();
+                Assert.Equal("No connection", Platform.Alerts[Platform.Alerts.Count - 1].Title);
+                Assert.True(Platform.Invoke(() => viewModel.IsBusy));
+            }
+            finally
+            {
+                Platform.AlertHandler = null;
+            }
+        }
+
+        [Fact]
+        public async Task StoredTokenIsReadOnTheUiThreadAndValidityIsChecked()
+        {
+            await Platform.InvokeAsync(async () =>
+            {
+                await Shell.SetUserTokenAsync("stored");
+                Shell.SetApplicationProperty("UserToken", null);
+                await Shell.CheckValidity();
+            });
+#pragma warning disable CS0618
+            var read = Task.Run(() => Platform.Invoke(() => Shell.GetUserToken()));
+#pragma warning restore CS0618
+            Assert.True(read.Wait(10000));
+            Assert.Equal("stored", read.Result);
         }
 
         [Fact]
