@@ -121,7 +121,7 @@ namespace TalraNix.UI.CustomControls
         private void ItemsSourceChanged()
         {
             _menuItemsGrid.Children.Clear();
-            foreach (var item in ItemsSource)
+            foreach (var item in ItemsSource ?? new object[0])
             {
                 View itemToAdd = GenerateMenuItem(item);
                 _menuItemsGrid.Children.Add(itemToAdd);
@@ -286,7 +286,7 @@ namespace TalraNix.UI.CustomControls
                 for (int i = AreItemAnimationsReversed ? 0 : _menuItemsGrid.Children.Count - 1; AreItemAnimationsReversed ? i < _menuItemsGrid.Children.Count : i >= 0; i = AreItemAnimationsReversed ? i + 1 : i - 1)
                 {
                     var item = _menuItemsGrid.Children[i];
-                    item.InputTransparent = false;
+                    item.InputTransparent = true;
                     int startAngle = 180;
                     int angle = startAngle - ((startAngle / 2) / Math.Max(1, _menuItemsGrid.Children.Count - 1)) * i;
 
@@ -331,6 +331,8 @@ namespace TalraNix.UI.CustomControls
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IList), typeof(CircularMenu), defaultValue: null, defaultBindingMode: BindingMode.TwoWay, propertyChanged: (bindableObject, oldValue, newValue) =>
         {
             var control = (CircularMenu)bindableObject;
+            if (oldValue is INotifyCollectionChanged oldList)
+                oldList.CollectionChanged -= control.Obsc_CollectionChanged;
             control.ItemsSourceChanged();
         });
 

@@ -173,8 +173,8 @@ namespace TalraNix.UI.CustomControls
                                 Command.Execute(CommandParameter);
                             break;
                         // Fades from the current opacity to 0.3 over 100 ms in 16 ms steps. Commit
-                        // returns at once, so the command runs only in the finished callback, and
-                        // Opacity is then put back to the enabled value of 1.
+                        // returns at once, so the command runs only in the finished callback, once
+                        // Opacity is put back to the enabled value of 1.
                         case FeedbackButtonAnimation.Opacity:
                             var opacityAnimation = new Xamarin.Forms.Animation(
                                                        f => Opacity = f, Opacity, 0.3,
@@ -186,10 +186,10 @@ namespace TalraNix.UI.CustomControls
                                 {
                                     try
                                     {
+                                        Opacity = 1;
+
                                         if (Command != null)
                                             Command.Execute(CommandParameter);
-
-                                        Opacity = 1;
                                     }
                                     catch { }
                                 });
@@ -213,10 +213,10 @@ namespace TalraNix.UI.CustomControls
                                 {
                                     try
                                     {
+                                        Rotation = 0;
+
                                         if (Command != null)
                                             Command.Execute(CommandParameter);
-
-                                        Rotation = 0;
                                     }
                                     catch { }
                                 });

@@ -106,28 +106,27 @@ namespace TalraNix.UI.CustomControls
         }
 
         /// <summary>
-        /// When a view is already shown, it first fades that view to 0 in 200 ms.
-        /// ConfigureAwait(false) means the lines after each await are not forced back onto the
-        /// captured context.
+        /// When a view is already shown, it first fades that view to 0 in 200 ms. The lines after
+        /// each await come back to the UI thread, where they set the page's content and title.
         /// </summary>
         public async Task Navigate(GenericPageContentView content)
         {
             if (_contentNavigationStack.Count > 0)
             {
-                await this.Content.FadeTo(0, 200, Easing.SinOut).ConfigureAwait(false);
+                await this.Content.FadeTo(0, 200, Easing.SinOut);
                 this._contentNavigationStack.Push(content);
                 this.RefreshPageProperties(content);
                 // Starting at 0 makes the new view fade in over 300 ms instead of appearing at
                 // full opacity.
                 this.Content.Opacity = 0;
-                await this.Content.FadeTo(1, 300, Easing.SinIn).ConfigureAwait(false);
+                await this.Content.FadeTo(1, 300, Easing.SinIn);
             }
             else
             {
                 this._contentNavigationStack.Push(content);
                 this.RefreshPageProperties(content);
                 this.Content.Opacity = 0;
-                await this.Content.FadeTo(1, 300, Easing.SinIn).ConfigureAwait(false);
+                await this.Content.FadeTo(1, 300, Easing.SinIn);
                 this.Title = content.Title;
             }
         }

@@ -25,8 +25,8 @@ namespace TalraNix.UI.CustomControls
         /// </summary>
         public static readonly BindableProperty IsReadOnlyProperty = BindableProperty.Create(nameof(IsReadOnly), typeof(bool), typeof(ItemsControl), false);
         /// <summary>
-        /// Read only while the stack is built, so a change shows up on the next rebuild of the
-        /// rows.
+        /// Read only while the stack is built, as is Spacing, so a change shows up on the next
+        /// rebuild of the rows.
         /// </summary>
         public static readonly BindableProperty OrientationProperty = BindableProperty.Create(nameof(Orientation), typeof(StackOrientation), typeof(ItemsControl), StackOrientation.Vertical);
         public static readonly BindableProperty SpacingProperty = BindableProperty.Create(nameof(Spacing), typeof(double), typeof(ItemsControl), (double)0);
@@ -104,7 +104,7 @@ namespace TalraNix.UI.CustomControls
             Content = null;
             var slContainer = new StackLayout()
             {
-                Spacing = 0,
+                Spacing = Spacing,
                 Orientation = Orientation
             };
 

@@ -109,6 +109,8 @@ namespace TalraNix.UI.CustomControls
 
         private static void OnItemsSourcePropertyChanged(BindableObject bindable, IEnumerable value, IEnumerable newValue)
         {
+            if (value is INotifyCollectionChanged oldSource)
+                oldSource.CollectionChanged -= ((PickerExtended)bindable).ItemsSource_CollectionChanged;
             ((PickerExtended)bindable).SubscribeCollectionChange();
         }
 
@@ -121,11 +123,7 @@ namespace TalraNix.UI.CustomControls
                 var collectionBind = this.ItemsSource as INotifyCollectionChanged;
                 if (collectionBind != null)
                 {
-                    collectionBind.CollectionChanged += (object sender, NotifyCollectionChangedEventArgs args) =>
-                    {
-                        if (sender == this.ItemsSource)
-                            this.UpdateItems(args);
-                    };
+                    collectionBind.CollectionChanged += this.ItemsSource_CollectionChanged;
                 }
 
                 // A new source replaces the entries; the selection is looked up again in it by BuildItems.
@@ -135,6 +133,8 @@ namespace TalraNix.UI.CustomControls
                 this.BuildItems();
             }
         }
+
+        private void ItemsSource_CollectionChanged(object sender, NotifyCollectionChangedEventArgs args) => this.UpdateItems(args);
 
         private void UpdateItems(NotifyCollectionChangedEventArgs args)
         {
@@ -157,10 +157,10 @@ namespace TalraNix.UI.CustomControls
                     }
                     else
                     {
-                        // GetDeclaredProperty finds only properties declared on the element's own
-                        // runtime type, not inherited ones.
-                        var prop = item.GetType().GetTypeInfo().GetDeclaredProperty(this.DisplayMember);
-                        this.Items.Add(prop.GetValue(item).ToString());
+                        // The property may be declared on a base type of the element, and a null
+                        // value shows as an empty string.
+                        var prop = ReflectionHelpers.GetProperty(item.GetType().GetTypeInfo(), this.DisplayMember);
+                        this.Items.Add((prop.GetValue(item) ?? "").ToString());
                     }
                 }
             }
@@ -177,8 +177,8 @@ namespace TalraNix.UI.CustomControls
                     }
                     else
                     {
-                        var prop = item.GetType().GetTypeInfo().GetDeclaredProperty(this.DisplayMember);
-                        this.Items.Remove(prop.GetValue(item).ToString());
+                        var prop = ReflectionHelpers.GetProperty(item.GetType().GetTypeInfo(), this.DisplayMember);
+                        this.Items.Remove((prop.GetValue(item) ?? "").ToString());
                     }
                 }
             }
@@ -205,7 +205,7 @@ namespace TalraNix.UI.CustomControls
                         var prop = ReflectionHelpers.GetProperty(item.GetType().GetTypeInfo(), this.DisplayMember);
                         if (prop != null)
                         {
-                            this.Items.Add(prop.GetValue(item).ToString());
+                            this.Items.Add((prop.GetValue(item) ?? "").ToString());
                         }
                         else
                         {
@@ -252,7 +252,7 @@ namespace TalraNix.UI.CustomControls
                             // selects the first element whose Id is also 3, even when it is a
                             // different instance; with no match, SelectedIndex keeps its old
                             // value.
-                            if (prop.GetValue(item).Equals(prop.GetValue(this.SelectedItem)))
+                            if (object.Equals(prop.GetValue(item), prop.GetValue(this.SelectedItem)))
                             {
                                 this.SelectedIndex = this.ItemsSource.IndexOf(item);
                                 return;

@@ -71,13 +71,16 @@ namespace CyviTec.Tests.Controls
         {
             var parkings = new ObservableCollection<string> { "Grand-Place", "Gare du Midi" };
             var clicked = new List<string>();
-            Show(new ItemsControl
+            var control = new ItemsControl
             {
                 ItemTemplate = new DataTemplate(() => Bound(".")),
+                Spacing = 10,
                 ItemsSource = parkings,
                 ItemClickCommand = new Command<string>(clicked.Add)
-            });
+            };
+            Show(control);
             Assert.Contains("tap Grand-Place", Screen);
+            Assert.Equal(10, Platform.Invoke(() => ((StackLayout)control.Content).Spacing));
 
             Platform.Invoke(() =>
             {
@@ -95,6 +98,10 @@ namespace CyviTec.Tests.Controls
         {
             public int Id { get; set; }
             public string Name { get; set; }
+        }
+
+        private class Capital : City
+        {
         }
 
         private class Choice
@@ -133,6 +140,12 @@ namespace CyviTec.Tests.Controls
 
             _renderer.Do($"pick {NumberOf("picker")} 3");
             Assert.Same(refreshed[3], choice.City);
+
+            // A city of a derived type shows its inherited name, a city with no name an empty entry.
+            Platform.Invoke(() => refreshed.Add(new Capital { Id = 6, Name = "Luxembourg" }));
+            Assert.Contains("| 3* Namur | 4 Luxembourg", Screen);
+            Platform.Invoke(() => picker.ItemsSource = new List<City> { new City { Id = 7 }, new City { Id = 8, Name = "Mons" } });
+            Assert.Contains("picker : 0  | 1 Mons", Screen);
         }
 
         [Fact]
@@ -163,7 +176,12 @@ namespace CyviTec.Tests.Controls
 
             Tap("Actions");
             Assert.DoesNotContain("Directions", ScreenWhen(screen => !screen.Contains("Directions")));
+            Assert.True(Platform.Invoke(() => item.InputTransparent), "a closed item still takes touches");
             Assert.Equal(_errors, Platform.Errors.Count);
+
+            // A binding that yields no list leaves the menu without items.
+            Platform.Invoke(() => menu.ItemsSource = null);
+            Assert.DoesNotContain("Directions", Screen);
         }
 
         [Fact]
@@ -188,11 +206,18 @@ namespace CyviTec.Tests.Controls
             var pages = new PagesManager(new UnityContainer());
             Platform.Start(() => new Application());
             Platform.Invoke(() => pages.SetRootPage(new NavigationPage(new ContentPage { Title = "Car parks" }), false));
-            Platform.Invoke(() => pages.NavigateToPage(new GenericPage(View("Details", new Label { Text = "Rue de France 2" })), false, null, false));
+            var offUiThread = new List<string>();
+            Platform.Invoke(() =>
+            {
+                var page = new GenericPage(View("Details", new Label { Text = "Rue de France 2" }));
+                page.PropertyChanged += (sender, e) => { if (System.Threading.Thread.CurrentThread != Platform.UiThread) offUiThread.Add(e.PropertyName); };
+                pages.NavigateToPage(page, false, null, false);
+            });
             Assert.Contains("=== Details (GenericPage) ===\nRue de France 2", Screen);
 
             Platform.Invoke(() => pages.NavigateToContent(View("Opening hours", new Label { Text = "07:00-22:00" })));
             Assert.Contains("=== Opening hours (GenericPage) ===\n07:00-22:00", Screen);
+            Assert.Empty(offUiThread);
 
             Platform.Invoke(() => pages.NavigateToPrevious(false, null, false));
             Assert.Contains("=== Details (GenericPage) ===\nRue de France 2", Screen);
