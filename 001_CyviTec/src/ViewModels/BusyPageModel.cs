@@ -55,15 +55,22 @@ namespace CyviTec.ViewModels
             {
                 try
                 {
-                    await Task.WhenAll(SetLanguage(), InitManagers());
-                    Device.BeginInvokeOnMainThread(() =>
-                    {
-                        LoadNext();
-                    });
+                    await SetLanguage();
                 }
                 catch (Exception)
                 {
                 }
+                try
+                {
+                    await InitManagers();
+                }
+                catch (Exception)
+                {
+                }
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    LoadNext();
+                });
             });
         }
 

@@ -94,7 +94,7 @@ namespace CyviTec.ViewModels
 
                     token = await IxrevoApiOperations.GetToken("YOUR_PASSWORD_CLIENT_ID", "password", "manage-contracts manage-account view-parking-activity", idContract, pass);
 
-                    RefreshUserInfos(token);
+                    await RefreshUserInfos(token);
                 }
                 else // Not logged in with Account (logged in with PCard) !!
                 {
@@ -134,6 +134,8 @@ namespace CyviTec.ViewModels
             }
             catch (Exception)
             {
+                DataRefreshed = true;
+                DataRefreshedEvent?.Invoke(this, null);
             }
             return null;
         }

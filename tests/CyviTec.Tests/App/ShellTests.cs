@@ -51,10 +51,14 @@ namespace CyviTec.Tests.App
             var firstToken = User.Shell.GetUserToken();
 
             var returning = new User(returning: true);
+            object paymentInfo = null;
+            ((IUserInfosViewModel)User.Shell).DataRefreshedEvent += (s, e) => paymentInfo = User.Shell.GetApplicationProperty("PaymentInfoKey");
             returning.WaitFor("pin 101: Grand-Place");
             Assert.DoesNotContain("SKIP", returning.Screen);
             WaitUntil(() => ((IUserInfosViewModel)User.Shell).DataRefreshed);
             Assert.True(((IUserInfosViewModel)User.Shell).LoggedIn);
+            // The user's data is there when the refresh is announced.
+            Assert.NotNull(paymentInfo);
             Assert.NotEqual(firstToken, User.Shell.GetUserToken());
 
             returning.Do("menu");
@@ -65,6 +69,11 @@ namespace CyviTec.Tests.App
             Assert.Null(User.Shell.GetUserToken());
             returning.Do("menu");
             Assert.DoesNotContain("Log out", returning.WaitFor("Settings"));
+
+            // The next start, signed out, ends its refresh too.
+            new User(returning: true).WaitFor("pin 101: Grand-Place");
+            WaitUntil(() => ((IUserInfosViewModel)User.Shell).DataRefreshed);
+            Assert.False(((IUserInfosViewModel)User.Shell).LoggedIn);
         }
 
         [Fact]
