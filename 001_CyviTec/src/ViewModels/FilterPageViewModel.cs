@@ -22,7 +22,7 @@ namespace CyviTec.ViewModels
         IEnumerable<FilterModel> _services = new ObservableCollection<FilterModel>();
         public IEnumerable<FilterModel> Services { get => _services; set => SetField(ref _services, value); }
 
-        ObservableCollection<Facility> _facilities;
+        ObservableCollection<Facility> _facilities = new ObservableCollection<Facility>();
         public ObservableCollection<Facility> Facilities { get => _facilities; set => SetField(ref _facilities, value); }
 
         IEnumerable<FilterModel> _paymentMethods = new ObservableCollection<FilterModel>();

@@ -340,7 +340,7 @@ namespace CyviTec.ViewModels
                 return;
 
             IsCountrySelected = true;
-            SelectedCountry = CountriesList.FirstOrDefault(x => x.ISO == ISO);
+            SelectedCountry = CountriesList?.FirstOrDefault(x => x.ISO == ISO);
 
             if (ISO.Equals("AU"))
             {

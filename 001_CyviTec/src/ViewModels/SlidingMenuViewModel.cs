@@ -363,6 +363,14 @@ namespace CyviTec.ViewModels
                     {
                         ShowFavoriteParkings = true;
                     }
+                    else
+                    {
+                        ShowFavoriteParkings = false;
+                    }
+                }
+                else
+                {
+                    ShowFavoriteParkings = false;
                 }
             }
         }
