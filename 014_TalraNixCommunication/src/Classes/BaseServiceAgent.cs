@@ -6,8 +6,8 @@
  * UnauthorizedException, and anything else becomes UnexpectedException carrying the body or the
  * status name. The "ServiceResult" paths then unwrap an envelope and throw ServiceException when
  * it does not report success, while the "WithoutServiceResult" paths deserialize the body straight
- * into T. Token-taking helpers write the Authorization header onto the shared client, so the token
- * stays in force for later calls made through the same client.
+ * into T. Token-taking helpers put the Authorization header on their own request alone, as the client
+ * is shared by every agent.
  */
 using TalraNix.Communication.Exceptions;
 using TalraNix.Communication.Models;
@@ -51,8 +51,8 @@ namespace TalraNix.Communication.Classes
 
         private bool disposed = false;
         /// <summary>
-        /// Supplied by the caller and shared by every call on this agent, including its
-        /// DefaultRequestHeaders, which the token helpers modify.
+        /// Supplied by the caller and shared by every call on this agent and by other agents, so
+        /// the token helpers leave its DefaultRequestHeaders alone.
         /// </summary>
         protected HttpClient _httpClient;
 
@@ -96,16 +96,18 @@ namespace TalraNix.Communication.Classes
         [Obsolete("Use ExecuteAsync<T>(HttpExecuteServiceMethod) instead")]
         protected T Execute<T>(HttpExecuteServiceMethod httpExecuteServiceMethod)
         {
-            // Blocks on Result, so any failure from the async overload reaches the caller wrapped
-            // in an AggregateException rather than as the bare typed exception.
-            return ExecuteAsync<T>(new HttpExecuteServiceMethod(() => httpExecuteServiceMethod.Invoke())).Result;
+            // Blocks on Result, with the work run off the caller's synchronization context (a
+            // blocked UI thread could not resume it), so any failure from the async overload
+            // reaches the caller wrapped in an AggregateException rather than as the bare typed
+            // exception.
+            return Task.Run(() => ExecuteAsync<T>(new HttpExecuteServiceMethod(() => httpExecuteServiceMethod.Invoke()))).Result;
         }
 
         protected async Task<T> ExecuteAsync<T>(HttpExecuteServiceMethod httpExecuteServiceMethod)
         {
             // The delegate is invoked synchronously, so any network work it does happens before
             // the first await.
-            HttpResponseMessage response = httpExecuteServiceMethod.Invoke();
+            using HttpResponseMessage response = httpExecuteServiceMethod.Invoke();
 
             // Only these three codes count as success; for example 204 NoContent falls to the
             // final branch and throws UnexpectedException("NoContent") when its body is empty.
@@ -135,7 +137,7 @@ namespace TalraNix.Communication.Classes
         [Obsolete("Use ExecuteGetAsync<T> instead")]
         protected T ExecuteGet<T>(string url, string token = null, TimeSpan timeout = default(TimeSpan))
         {
-            return ExecuteGetAsync<T>(url, token, timeout).Result;
+            return Task.Run(() => ExecuteGetAsync<T>(url, token, timeout)).Result;
         }
 
         /// <summary>
@@ -144,12 +146,12 @@ namespace TalraNix.Communication.Classes
         /// </summary>
         protected async Task<T> ExecuteGetAsync<T>(string url, string token = null, TimeSpan timeout = default(TimeSpan))
         {
-            // Replaces the client's default Authorization header on every call with a token; with
-            // no token the previously set header, if any, is still sent.
+            // The token goes on this request alone; with no token no Authorization header is sent.
+            var request = new HttpRequestMessage(HttpMethod.Get, url);
             if (!String.IsNullOrEmpty(token))
-                _httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+                request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
 
-            var response = await _httpClient.GetAsync(url);
+            using var response = await _httpClient.SendAsync(request);
 
             if (response.StatusCode == HttpStatusCode.OK || response.StatusCode == HttpStatusCode.Accepted || response.StatusCode == HttpStatusCode.Created)
             {
@@ -173,7 +175,7 @@ namespace TalraNix.Communication.Classes
         [Obsolete("Use ExecutePostAsync<T> instead")]
         protected T ExecutePost<T>(string url, object data, string token = null, TimeSpan timeout = default(TimeSpan))
         {
-            return ExecutePostAsync<T>(url, data, token, timeout).Result;
+            return Task.Run(() => ExecutePostAsync<T>(url, data, token, timeout)).Result;
         }
 
         protected async Task<T> ExecutePostAsync<T>(string url, object data, string token = null, TimeSpan timeout = default(TimeSpan))
@@ -185,10 +187,11 @@ namespace TalraNix.Communication.Classes
             // application/json.
             content.Headers.ContentType = new MediaTypeWithQualityHeaderValue("application/json");
 
+            var request = new HttpRequestMessage(HttpMethod.Post, url) { Content = content };
             if (!String.IsNullOrEmpty(token))
-                _httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+                request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
 
-            var response = await _httpClient.PostAsync(url, content);
+            using var response = await _httpClient.SendAsync(request);
 
             if (response.StatusCode == HttpStatusCode.OK || response.StatusCode == HttpStatusCode.Accepted || response.StatusCode == HttpStatusCode.Created)
             {
@@ -254,20 +257,20 @@ namespace TalraNix.Communication.Classes
         [Obsolete("Use ExecuteAsync(HttpExecuteServiceMethod) instead")]
         protected void Execute(HttpExecuteServiceMethod httpExecuteServiceMethod)
         {
-            // Runs the envelope check with T as string and discards the data, so a failing
-            // envelope still throws.
-            Execute<string>(httpExecuteServiceMethod);
+            // Runs the envelope check with T as object and discards the data, so a failing
+            // envelope still throws and any data is accepted.
+            Execute<object>(httpExecuteServiceMethod);
         }
 
         protected async Task ExecuteAsync(HttpExecuteServiceMethod httpExecuteServiceMethod)
         {
-            await ExecuteAsync<string>(httpExecuteServiceMethod);
+            await ExecuteAsync<object>(httpExecuteServiceMethod);
         }
 
         [Obsolete("Use ExecuteAsync(HttpExecuteServiceMethod) instead")]
         protected void Execute(ExecuteServiceMethod executeServiceMethod)
         {
-            Execute<string>(executeServiceMethod);
+            Execute<object>(executeServiceMethod);
         }
 
         [Obsolete("Use ExecuteWithoutServiceResultAsync<T>(HttpExecuteServiceMethod) instead")]
@@ -287,7 +290,7 @@ namespace TalraNix.Communication.Classes
         {
             // Mirrors the envelope path's status handling, but a successful body is deserialized
             // straight into T.
-            HttpResponseMessage response = httpExecuteServiceMethod.Invoke();
+            using HttpResponseMessage response = httpExecuteServiceMethod.Invoke();
 
             if (response.StatusCode == HttpStatusCode.OK || response.StatusCode == HttpStatusCode.Accepted || response.StatusCode == HttpStatusCode.Created)
             {
@@ -311,27 +314,26 @@ namespace TalraNix.Communication.Classes
         [Obsolete("Use ExecuteWithoutServiceResultAsync<T>(ExecuteServiceMethodAsync) instead")]
         protected void ExecuteWithoutServiceResult(ExecuteServiceMethod executeServiceMethod)
         {
-            ExecuteWithoutServiceResult<string>(executeServiceMethod);
+            ExecuteWithoutServiceResult<object>(executeServiceMethod);
         }
 
         [Obsolete("Use ExecuteWithoutServiceResultAsync<T>(HttpExecuteServiceMethod) instead")]
         protected async Task ExecuteWithoutServiceResultAsync(ExecuteServiceMethodAsync executeServiceMethod)
         {
-            await ExecuteWithoutServiceResultAsync<string>(executeServiceMethod);
+            await ExecuteWithoutServiceResultAsync<object>(executeServiceMethod);
         }
 
         protected async Task ExecuteWithoutServiceResultAsync(HttpExecuteServiceMethod httpExecuteServiceMethod)
         {
-            // Uses string as T, so a successful body must deserialize to a string; the value is
-            // discarded.
-            await ExecuteWithoutServiceResultAsync<string>(httpExecuteServiceMethod);
+            // Uses object as T, so any JSON body is accepted; the value is discarded.
+            await ExecuteWithoutServiceResultAsync<object>(httpExecuteServiceMethod);
         }
 
         protected async Task<T> ExecuteWithoutServiceResultAsync<T>(HttpExecuteServiceMethodAsync httpExecuteServiceMethod)
         {
             // Unlike the sibling overload, the delegate itself is awaited, so the request can run
             // asynchronously.
-            HttpResponseMessage response = await httpExecuteServiceMethod.Invoke();
+            using HttpResponseMessage response = await httpExecuteServiceMethod.Invoke();
 
             if (response.StatusCode == HttpStatusCode.OK || response.StatusCode == HttpStatusCode.Accepted || response.StatusCode == HttpStatusCode.Created)
             {
@@ -356,22 +358,21 @@ namespace TalraNix.Communication.Classes
 
         protected T ExecuteGetWithoutServiceResult<T>(string url, string token = null, TimeSpan timeout = default(TimeSpan))
         {
-            // Blocks on the async GET; exceptions surface wrapped in an AggregateException.
-            return ExecuteGetWithoutServiceResultAsync<T>(url, token, timeout).Result;
+            // Blocks on the async GET, run off the caller's synchronization context; exceptions
+            // surface wrapped in an AggregateException.
+            return Task.Run(() => ExecuteGetWithoutServiceResultAsync<T>(url, token, timeout)).Result;
         }
 
         protected async Task<T> ExecuteGetWithoutServiceResultAsync<T>(string url, string token = null, TimeSpan timeout = default(TimeSpan))
         {
+            var request = new HttpRequestMessage(HttpMethod.Get, url);
             if (!String.IsNullOrEmpty(token))
             {
-                // Rewrites the header only when none is set or its parameter differs, so repeating
-                // token "abc" keeps the existing header object; unlike ExecuteGetAsync, the scheme
-                // of an existing header is not compared.
-                if (_httpClient.DefaultRequestHeaders.Authorization == null || _httpClient.DefaultRequestHeaders.Authorization.Parameter != token)
-                    _httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+                // As in ExecuteGetAsync, the token goes on this request alone.
+                request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
             }
 
-            var response = await _httpClient.GetAsync(url);
+            using var response = await _httpClient.SendAsync(request);
 
             if (response.StatusCode == HttpStatusCode.OK || response.StatusCode == HttpStatusCode.Accepted || response.StatusCode == HttpStatusCode.Created)
             {
@@ -396,8 +397,9 @@ namespace TalraNix.Communication.Classes
 
         protected T ExecutePostWithoutServiceResult<T>(string url, object data, string token = null, TimeSpan timeout = default(TimeSpan))
         {
-            // Blocks on the async POST; exceptions surface wrapped in an AggregateException.
-            return ExecutePostWithoutServiceResultAsync<T>(url, data, token, timeout).Result;
+            // Blocks on the async POST, run off the caller's synchronization context; exceptions
+            // surface wrapped in an AggregateException.
+            return Task.Run(() => ExecutePostWithoutServiceResultAsync<T>(url, data, token, timeout)).Result;
         }
 
         protected async Task<T> ExecutePostWithoutServiceResultAsync<T>(string url, object data, string token = null, TimeSpan timeout = default(TimeSpan))
@@ -407,13 +409,13 @@ namespace TalraNix.Communication.Classes
             var content = new StringContent(JsonConvert.SerializeObject(data));
             content.Headers.ContentType = new MediaTypeWithQualityHeaderValue("application/json");
 
+            var request = new HttpRequestMessage(HttpMethod.Post, url) { Content = content };
             if (!String.IsNullOrEmpty(token))
             {
-                if (_httpClient.DefaultRequestHeaders.Authorization == null || _httpClient.DefaultRequestHeaders.Authorization.Parameter != token)
-                    _httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+                request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
             }
 
-            var response = await _httpClient.PostAsync(url, content);
+            using var response = await _httpClient.SendAsync(request);
 
             if (response.StatusCode == HttpStatusCode.OK || response.StatusCode == HttpStatusCode.Accepted || response.StatusCode == HttpStatusCode.Created)
             {

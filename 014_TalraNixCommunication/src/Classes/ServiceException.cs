@@ -35,6 +35,7 @@ namespace TalraNix.Communication.Classes
     {
         public BusinessException()
         {
-        }                
+            ServiceExceptionType = ServiceExceptionType.Business;
+        }
     }
 }

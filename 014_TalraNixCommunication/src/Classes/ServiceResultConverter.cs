@@ -40,6 +40,7 @@ namespace TalraNix.Communication.Classes
                                 break;
 
                             case ServiceExceptionType.Business:
+                            case ServiceExceptionType.Validation:
                                 serviceResult.ServiceException = jsonServiceException.ToObject<ServiceExceptionJson>(serializer);
                                 break;
                         }

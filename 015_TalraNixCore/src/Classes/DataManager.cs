@@ -19,6 +19,7 @@ namespace TalraNix.Core.Classes
         string _localJsonPath;
         Assembly _localJsonAssembly;
         T _data;
+        Task _persistentLoad;
 
         IActionExceptions _actionExceptions;
 
@@ -44,7 +45,7 @@ namespace TalraNix.Core.Classes
             _mustUseEncryption = mustUseEncryption;
             _localJsonPath = localJsonPath;
             _localJsonAssembly = localJsonAssembly;
-            UpdatDataFromPersistent();
+            _persistentLoad = UpdatDataFromPersistent();
         }
 
         async Task UpdatDataFromPersistent()
@@ -58,6 +59,8 @@ namespace TalraNix.Core.Classes
 
         public async Task<T> GetData(bool mustWaitServiceCall, bool mustWaitSave = false, Action<Exception> serviceCallTaskExceptionAction = null, bool mustRefreshIfDataAlready = true)
         {
+            // The saved data started loading in the constructor; it must not land after a newer answer.
+            await _persistentLoad;
             if (Data == null || Data.Equals(default(T)))
             {
                 if (mustWaitServiceCall)

@@ -17,6 +17,7 @@ namespace TalraNix.Core.Classes
     public class Timer
     {
         private bool _isCanceled = false;
+        private int _cancelCount = 0;
         private Action _cancelledDelegate;
         private Action _finishedDelegate;
         private event EventHandler<TimerEventArgs> HasStarted;
@@ -48,6 +49,7 @@ namespace TalraNix.Core.Classes
         public void CancelTimer()
         {
             this._isCanceled = true;
+            this._cancelCount++;
             HasFinished?.Invoke(null, new TimerEventArgs { State = TimerState.Cancelled });
         }
 
@@ -63,8 +65,9 @@ namespace TalraNix.Core.Classes
                 case TimerState.Started:
                     try
                     {
+                        var cancelCount = _cancelCount;
                         await Task.Delay(args.Seconds * 1000);
-                        if (!_isCanceled)
+                        if (!_isCanceled && cancelCount == _cancelCount)
                         {
                             HasFinished?.Invoke(null, new TimerEventArgs { State = TimerState.Finished });
                         }

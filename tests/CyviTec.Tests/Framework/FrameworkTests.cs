@@ -75,24 +75,32 @@ namespace CyviTec.Tests.Framework
 
         private class Agent : BaseServiceAgent
         {
-            public Agent(HttpStatusCode status, string body)
-                : base(new HttpClient(new Answer(status, body)) { BaseAddress = new Uri("http://agent.test/") }) { }
+            public Agent(HttpStatusCode status, string body) : this(Client(new Answer(status, body))) { }
 
-            public Task<T> Get<T>() => ExecuteGetAsync<T>("values", "token");
+            public Agent(HttpClient client) : base(client) { }
+
+            public static HttpClient Client(HttpMessageHandler answer) => new HttpClient(answer) { BaseAddress = new Uri("http://agent.test/") };
+
+            public Task<T> Get<T>(string token = "token") => ExecuteGetAsync<T>("values", token);
+
+            public T PlainNow<T>() => ExecuteGetWithoutServiceResult<T>("values", "token");
 
             public Task<T> Plain<T>() => ExecuteWithoutServiceResultAsync<T>(() => _httpClient.GetAsync("values").Result);
 
-            private class Answer : HttpMessageHandler
+            public class Answer : HttpMessageHandler
             {
                 private readonly HttpStatusCode _status;
                 private readonly string _body;
+                public readonly List<string> Tokens = new List<string>();
 
                 public Answer(HttpStatusCode status, string body) { _status = status; _body = body; }
 
                 protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, System.Threading.CancellationToken cancellationToken)
                 {
                     Assert.Equal("Bearer token", request.Headers.Authorization?.ToString() ?? "Bearer token");
-                    return Task.FromResult(new HttpResponseMessage(_status) { Content = new StringContent(_body) });
+                    Tokens.Add(request.Headers.Authorization?.ToString());
+                    // Answers later, on another thread, as a server does.
+                    return Task.Run(() => new HttpResponseMessage(_status) { Content = new StringContent(_body) });
                 }
             }
         }
@@ -111,6 +119,52 @@ namespace CyviTec.Tests.Framework
             await Assert.ThrowsAsync<UnauthorizedException>(() => new Agent(HttpStatusCode.Unauthorized, "").Get<int>());
             Assert.Equal("broken", (await Assert.ThrowsAsync<UnexpectedException>(() => new Agent(HttpStatusCode.InternalServerError, "broken").Plain<int>())).Message);
             Assert.Equal("NotFound", (await Assert.ThrowsAsync<UnexpectedException>(() => new Agent(HttpStatusCode.NotFound, "").Get<int>())).Message);
+        }
+
+        [Fact]
+        public async Task ServiceAgentsSharingAClientSendOnlyTheirOwnToken()
+        {
+            var answer = new Agent.Answer(HttpStatusCode.OK, "{\"ServiceResultType\":1,\"ServiceResultData\":1}");
+            var client = Agent.Client(answer);
+            await new Agent(client).Get<int>("token");
+            await new Agent(client).Get<int>(null);
+            Assert.Equal(new[] { "Bearer token", null }, answer.Tokens);
+        }
+
+        private class BusyUiThread : System.Threading.SynchronizationContext
+        {
+            // The thread is blocked in the call: nothing posted to it runs until the call returns.
+            public override void Post(System.Threading.SendOrPostCallback d, object state) { }
+        }
+
+        [Fact]
+        public void ServiceAgentSynchronousCallReturnsOnAThreadWithASynchronizationContext()
+        {
+            var agent = new Agent(HttpStatusCode.OK, "5");
+            var result = 0;
+            var ui = new System.Threading.Thread(() =>
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(new BusyUiThread());
+                result = agent.PlainNow<int>();
+            }) { IsBackground = true };
+            ui.Start();
+            Assert.True(ui.Join(TimeSpan.FromSeconds(10)));
+            Assert.Equal(5, result);
+        }
+
+        [Fact]
+        public async Task TimerStartedAgainAfterACancelFinishesOnlyAfterItsOwnDelay()
+        {
+            var finished = 0;
+            var timer = new Timer();
+            timer.InitializeTimer(() => finished++);
+            timer.StartTimer(1);
+            timer.CancelTimer();
+            timer.StartTimer(2);
+            await Task.Delay(1500);
+            Assert.Equal(0, finished);
+            await Task.Delay(1500);
+            Assert.Equal(1, finished);
         }
 
         [Fact]
