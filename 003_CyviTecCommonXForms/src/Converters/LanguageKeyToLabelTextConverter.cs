@@ -15,8 +15,10 @@ namespace CyviTec.Common.XForms.Converters
     {
         public Object Convert(Object value, Type targetType, Object parameter, CultureInfo culture)
         {
-            // A null bound value throws here. For example, under Miritor the key "Cancel" is
-            // looked up as "Cancel_miritor".
+            // A null bound value (a view model not populated yet) shows no text. For example, under
+            // Miritor the key "Cancel" is looked up as "Cancel_miritor".
+            if (value == null)
+                return string.Empty;
             var key = value.ToString();
 
             if (TalraNixApplication.ShellViewModel.GetApplicationIdentifier() == ApplicationIdentifier.Miritor)

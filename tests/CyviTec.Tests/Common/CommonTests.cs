@@ -13,6 +13,7 @@ using CyviTec.Common.Enums;
 using CyviTec.Common.EventArguments;
 using CyviTec.Common.Utils;
 using CyviTec.Common.XForms.Classes;
+using CyviTec.Common.XForms.Converters;
 using CyviTec.Common.XForms.CustomControls;
 using CyviTec.Common.XForms.Helpers;
 using CyviTec.Common.XForms.ViewModels;
@@ -65,6 +66,8 @@ namespace CyviTec.Tests.Common
             _app.Service = service;
             Assert.Equal("Attention", await TranslatorManager.GetTranslation("Warning"));
             Assert.Equal("NoSuchKey", await TranslatorManager.GetTranslation("NoSuchKey"));
+            // A label bound to a key not loaded yet shows no text.
+            Assert.Equal("", new LanguageKeyToLabelTextConverter().Convert(null, typeof(string), null, null));
 
             TranslatorManager.ChangeLanguage(42, Shell);
             Assert.Equal("en", TranslatorManager.GetLanguageString());
