@@ -88,7 +88,7 @@ namespace CyviTec.ViewModels
 
                     if (pass == null)
                     {
-                        pass = await LoadPersistentPropertyAsync<string>("Password", null, false);
+                        pass = await LoadPersistentPropertyAsync<string>("Password", null, true);
                     }
                     SetApplicationProperty("AccountNumberKey", idContract);
 

@@ -556,7 +556,7 @@ namespace CyviTec.ViewModels
                     ShellViewModel.SetUserToken(null, true);
                     (ShellViewModel as IUserInfosViewModel).LoggedIn = false;
                     ShellViewModel.SavePersistentPropertyAsync("IdContract", null, false);
-                    ShellViewModel.SavePersistentPropertyAsync("Password", null, false);
+                    ShellViewModel.SavePersistentPropertyAsync("Password", null, true);
                     ShellViewModel.SavePersistentPropertyAsync("NumClientKey", null, false);
                     ShellViewModel.SetApplicationProperty("Cards", null);
                     ShellViewModel.SetApplicationProperty("NumClientKey", null);

@@ -704,7 +704,7 @@ namespace CyviTec.ViewModels
 					ShellViewModel.SetUserToken(null);
 					((IUserInfosViewModel)ShellViewModel).LoggedIn = false;
 					await ShellViewModel.SavePersistentPropertyAsync("IdContract", null);
-					await ShellViewModel.SavePersistentPropertyAsync(PropertiesKeys.Password, null);
+					await ShellViewModel.SavePersistentPropertyAsync(PropertiesKeys.Password, null, true);
 					await ShellViewModel.SavePersistentPropertyAsync(PropertiesKeys.NumClientKey, null);
 					ShellViewModel.SetApplicationProperty(PropertiesKeys.Cards, null);
 					ShellViewModel.SetApplicationProperty(PropertiesKeys.NumClientKey, null);

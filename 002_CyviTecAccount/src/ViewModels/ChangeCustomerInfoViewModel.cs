@@ -221,7 +221,7 @@ namespace CyviTec.Account.ViewModels
                                             },
                                             billingAddress = _customer.individualCustomerInfo.billingAddress,
                                             billingReference = _customer.individualCustomerInfo.billingReference,
-                                            dateOfBirth = datetime.ToString(),
+                                            dateOfBirth = datetime.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
                                             emailAddress = CustomerEmail,
                                             fax = CustomerFax,
                                             isEmailConfirmed = _customer.individualCustomerInfo.isEmailConfirmed,
@@ -448,25 +448,25 @@ namespace CyviTec.Account.ViewModels
                 {
                     if (_customer.individualCustomerInfo != null)
                     {
-                        CustomerGender = (_customer.individualCustomerInfo.gender ?? "").ToLowerExceptFirtLetter();
-                        CustomerLastName = (_customer.individualCustomerInfo.lastName ?? "").ToLowerExceptFirtLetter();
-                        CustomerFirstName = (_customer.individualCustomerInfo.firstName ?? "").ToLowerExceptFirtLetter();
+                        CustomerGender = (_customer.individualCustomerInfo.gender ?? "");
+                        CustomerLastName = (_customer.individualCustomerInfo.lastName ?? "");
+                        CustomerFirstName = (_customer.individualCustomerInfo.firstName ?? "");
 
                         if (_customer.individualCustomerInfo.address != null)
                         {
-                            CustomerAddress = (_customer.individualCustomerInfo.address.street ?? "").ToLowerExceptFirtLetter();
+                            CustomerAddress = (_customer.individualCustomerInfo.address.street ?? "");
                             CustomerAddressNumber = (_customer.individualCustomerInfo.address.houseNumber ?? "");
-                            CustomerCity = (_customer.individualCustomerInfo.address.city ?? "").ToLowerExceptFirtLetter();
+                            CustomerCity = (_customer.individualCustomerInfo.address.city ?? "");
                             CustomerPostalCode = (_customer.individualCustomerInfo.address.zipCode ?? "");
                             CustomerCountry = (_customer.individualCustomerInfo.address.countryIso2Code ?? "");
                         }
 
-                        CustomerLanguage = (_customer.individualCustomerInfo.language ?? "").ToLowerExceptFirtLetter();
+                        CustomerLanguage = (_customer.individualCustomerInfo.language ?? "");
                         CustomerPhone = _customer.individualCustomerInfo.telephone ?? "";
                         CustomerGSM = _customer.individualCustomerInfo.mobile ?? "";
                         CustomerFax = _customer.individualCustomerInfo.fax ?? "";
                         CustomerEmail = (_customer.individualCustomerInfo.emailAddress ?? "").ToLower();
-                        CustomerJob = (_customer.individualCustomerInfo.occupation ?? "").ToLowerExceptFirtLetter();
+                        CustomerJob = (_customer.individualCustomerInfo.occupation ?? "");
 
                         if (_customer.individualCustomerInfo.dateOfBirth != null)
                         {
@@ -483,21 +483,21 @@ namespace CyviTec.Account.ViewModels
                 {
                     if (_customer.companyCustomerInfo != null)
                     {
-                        CustomerCompanyName = (_customer.companyCustomerInfo.companyName ?? "").ToLowerExceptFirtLetter();
-                        CustomerLanguage = (_customer.companyCustomerInfo.language ?? "").ToLowerExceptFirtLetter();
+                        CustomerCompanyName = (_customer.companyCustomerInfo.companyName ?? "");
+                        CustomerLanguage = (_customer.companyCustomerInfo.language ?? "");
 
                         if (_customer.companyCustomerInfo.address != null)
                         {
-                            CustomerAddress = (_customer.companyCustomerInfo.address.street ?? "").ToLowerExceptFirtLetter();
+                            CustomerAddress = (_customer.companyCustomerInfo.address.street ?? "");
                             CustomerAddressNumber = (_customer.companyCustomerInfo.address.houseNumber ?? "");
-                            CustomerCity = (_customer.companyCustomerInfo.address.city ?? "").ToLowerExceptFirtLetter();
+                            CustomerCity = (_customer.companyCustomerInfo.address.city ?? "");
                             CustomerPostalCode = (_customer.companyCustomerInfo.address.zipCode ?? "");
                             CustomerCountry = (_customer.companyCustomerInfo.address.countryIso2Code ?? "");
                         }
 
-                        CustomerContactPersonTitle = (_customer.companyCustomerInfo.contactPersonTitle ?? "").ToLowerExceptFirtLetter();
+                        CustomerContactPersonTitle = (_customer.companyCustomerInfo.contactPersonTitle ?? "");
                         CustomerContactPersonEmail = (_customer.companyCustomerInfo.contactPersonEmail ?? "").ToLower();
-                        CustomerContactPersonName = (_customer.companyCustomerInfo.contactPersonName ?? "").ToLowerExceptFirtLetter();
+                        CustomerContactPersonName = (_customer.companyCustomerInfo.contactPersonName ?? "");
                         CustomerContactPersonPhone = (_customer.companyCustomerInfo.contactPersonTelephone ?? "");
                         CustomerContactPersonFax = (_customer.companyCustomerInfo.contactPersonFax ?? "");
                     }

@@ -66,7 +66,7 @@ namespace CyviTec.Account.ViewModels
                         try
                         {
                             await IxrevoApiOperations.ChangePassword(_contractId, OldPassword, NewPassword, countryProperty.ISO, tokenOfAuthorization);
-                            await ShellViewModel.SavePersistentPropertyAsync("Password", NewPassword);
+                            await ShellViewModel.SavePersistentPropertyAsync("Password", NewPassword, true);
                             await ShellViewModel.ShowMessage(await TranslatorManager.GetTranslation("thankYou"), await TranslatorManager.GetTranslation("changedPassword"), "Ok");
                             ShellViewModel.NavigateToPrevious();
                         }

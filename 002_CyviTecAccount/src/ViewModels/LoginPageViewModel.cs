@@ -350,7 +350,7 @@ namespace CyviTec.Account.ViewModels
                         ShellViewModel.SetApplicationProperty("AccountNumberKey", IdContract);
                         ShellViewModel.SavePersistentPropertyAsync("AccountNumberKey", IdContract);
 
-                        ShellViewModel.SavePersistentPropertyAsync("Password", Password);
+                        ShellViewModel.SavePersistentPropertyAsync("Password", Password, true);
 
                         ShellViewModel.SetApplicationProperty("IsPrivate", true);
                         ShellViewModel.SavePersistentPropertyAsync("IsPrivate", true);

@@ -289,7 +289,7 @@ namespace CyviTec.Account.ViewModels
                 (ShellViewModel as IUserInfosViewModel).LoggedIn = false;
                 (ShellViewModel as IRaiseTranslationReady).RaiseTranslationReady();
                 await ShellViewModel.SavePersistentPropertyAsync("IdContract", null);
-                await ShellViewModel.SavePersistentPropertyAsync("Password", null);
+                await ShellViewModel.SavePersistentPropertyAsync("Password", null, true);
                 await ShellViewModel.SavePersistentPropertyAsync("NumClientKey", null);
                 ShellViewModel.SetApplicationProperty("Cards", null);
                 ShellViewModel.SetApplicationProperty("NumClientKey", null);
@@ -419,7 +419,7 @@ namespace CyviTec.Account.ViewModels
                     {
                         if (_customer.companyCustomerInfo != null)
                         {
-                            currentCustomerCard = _cards.FirstOrDefault(c => _customer.companyCustomerInfo.contactPersonName.Contains(c.cardHolderLastName));
+                            currentCustomerCard = _cards.FirstOrDefault(c => c.cardHolderLastName != null && _customer.companyCustomerInfo.contactPersonName?.Contains(c.cardHolderLastName) == true);
                         }
                     }
                 }

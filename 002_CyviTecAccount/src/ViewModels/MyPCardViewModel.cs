@@ -711,11 +711,11 @@ namespace CyviTec.Account.ViewModels
             if (_invoicesList != null)
             {
                 List<InvoiceItem> invoices = new List<InvoiceItem>();
-                int i = 0;
+                int i = -1;
                 do
                 {
-                    // No invoices to the dates selected
-                    // Look for invoices for the 12 previous months
+                    // This month first; with no invoices to these dates,
+                    // look for invoices month by month, a year back in all
                     if (isFirstCall)
                     {
                         i++;

@@ -94,7 +94,7 @@ namespace CyviTec.Account.ViewModels
                     {
                         if (Password == ConfirmPassword)
                         {
-                            ResetPassword();
+                            await ResetPassword();
                         }
                         else
                         {
@@ -205,7 +205,7 @@ namespace CyviTec.Account.ViewModels
 
                     // Appel au RESET PASSWORD pour mettre à jour le mot de passe.
                     var country = ShellViewModel.GetApplicationProperty("Country") as Country;
-                    var updated = await IxrevoApiOperations.ResetPassword(IdContract, PCardNumber, Password, country.ISO, token);
+                    var updated = await IxrevoApiOperations.ResetPassword(IdContract.Trim(), PCardNumber, Password, country.ISO, token);
                     if (string.IsNullOrEmpty(updated))
                     {
                         await ShellViewModel.ShowMessage(await TranslatorManager.GetTranslation("Warning"), await TranslatorManager.GetTranslation("wrongInformations"), "Ok");
@@ -230,7 +230,7 @@ namespace CyviTec.Account.ViewModels
                     ShellViewModel.SetApplicationProperty("AccountNumberKey", IdContract);
                     ShellViewModel.SavePersistentPropertyAsync("AccountNumberKey", IdContract);
 
-                    ShellViewModel.SavePersistentPropertyAsync("Password", Password);
+                    ShellViewModel.SavePersistentPropertyAsync("Password", Password, true);
 
                     ShellViewModel.SetApplicationProperty("IsPrivate", true);
                     ShellViewModel.SavePersistentPropertyAsync("IsPrivate", true);

@@ -16,6 +16,7 @@ using System.Threading;
 using CyviTec.Common.XForms.Interfaces;
 using CyviTec.DataTransferObjects.DTO;
 using CyviTec.Tests.Data;
+using Plugin.Settings;
 using Xunit;
 
 namespace CyviTec.Tests.App
@@ -41,6 +42,7 @@ namespace CyviTec.Tests.App
             Assert.Equal("7000100010001001", ((List<Card>)User.Shell.GetApplicationProperty("Cards")).Single().number);
             Assert.Equal("DirectDebit", ((PaymentInfo)User.Shell.GetApplicationProperty("PaymentInfoKey")).paymentMethod);
             Assert.Equal(new[] { "Grand-Place", "Groenplaats" }, Favourites());
+            Assert.DoesNotContain("Secret-1", CrossSettings.Current.GetValueOrDefault("Password", ""));   // kept encrypted for the silent sign-in
 
             // December to the 5th, its payment of 08:00 included: the highlighted tab, Waiting, lists the
             // waiting services; nothing paid.
@@ -132,6 +134,7 @@ namespace CyviTec.Tests.App
             user.Type("(P-card number)", "7000100020001001");
             user.Tap("button SIGN UP");
             WaitForPage("MyPCardPage");
+            Assert.DoesNotContain("Secret-3", CrossSettings.Current.GetValueOrDefault("Password", ""));
             user.Tap("image back.png");
             user.WaitFor("pin ");
             user.Do("menu");
@@ -161,6 +164,14 @@ namespace CyviTec.Tests.App
             foreach (var shown in new[] { "7000100010001001", "BE100001", "Meir 50", "2000 Antwerpen", "Peeters", "12/04/1985" })
                 Assert.Contains(shown, account);
 
+            // Saved unchanged, the details keep the server's birth date form.
+            user.Tap("button Change my details");
+            user.Tap("button Confirm");
+            user.WaitFor("Your details have been changed");
+            user.Answer("ok");
+            WaitForPage("MyAccountPage");
+            Assert.Equal("1985-04-12", Customer("BE100001", "Secret-1")["individualCustomerInfo"]["dateOfBirth"].ToString());
+
             user.Tap("button Log out");
             user.Answer("No");
             Assert.Equal(Views + "MyAccountPage", Page());
@@ -169,7 +180,7 @@ namespace CyviTec.Tests.App
             user.WaitFor("You are logged out");
             user.Answer("ok");
             Assert.Null(User.Shell.GetUserToken());
-            Assert.Null(User.Shell.LoadPersistentPropertyAsync<string>("Password").Result);
+            Assert.Null(User.Shell.LoadPersistentPropertyAsync<string>("Password", null, true).Result);
             Assert.False(((IUserInfosViewModel)User.Shell).LoggedIn);
             user.WaitFor("pin ");
             user.Do("menu");
@@ -218,7 +229,7 @@ namespace CyviTec.Tests.App
             var user = SignedIn("BE100004", "Secret-5");
             user.Tap("button My account");
             var account = user.WaitFor("Contact fax");
-            foreach (var shown in new[] { "Lambda logistics", "Kaai 3", "9000 Gent", "Contact title\nMr", "tom.janssens@mail.example" })
+            foreach (var shown in new[] { "7000100040001001", "Lambda logistics", "Kaai 3", "9000 Gent", "Contact title\nMr", "tom.janssens@mail.example" })   // the contact's card, past a pool card with no holder
                 Assert.Contains(shown, account);
 
             user.Tap("button Change my details");
