@@ -472,6 +472,8 @@ namespace CyviTec.PriceSimulator.ViewModels
         private async void TextSearchCommandExecute()
         {
             HasNoResult = false;
+            if (ParkingList == null)
+                return;
             var queryText = SearchText;
             if (!string.IsNullOrEmpty(queryText))
             {
@@ -522,6 +524,8 @@ namespace CyviTec.PriceSimulator.ViewModels
                 }
                 Device.BeginInvokeOnMainThread(() =>
                 {
+                    if (text != SearchText)
+                        return;
                     SearchResultList = new ObservableCollection<SearchResult>(listTemp);
 
                     if (SearchResultList == null || SearchResultList.Count == 0)

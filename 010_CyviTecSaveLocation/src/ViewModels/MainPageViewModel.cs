@@ -362,6 +362,8 @@ namespace CyviTec.SaveLocation.ViewModels
         private async void TextSearchCommandExecute()
         {
             HasNoResult = false;
+            if (ParkingList == null)
+                return;
 
             string textToSearch = SearchText;
 
@@ -419,6 +421,8 @@ namespace CyviTec.SaveLocation.ViewModels
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
+                    if (text != SearchText)
+                        return;
                     SearchResultList = new ObservableCollection<SearchResult>(listTemp);
 
                     // Check if the special message must be shown
