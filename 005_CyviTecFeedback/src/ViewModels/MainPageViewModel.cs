@@ -44,7 +44,7 @@ namespace CyviTec.Feedback.ViewModels
             {
                 SetField(ref _focused, value);
                 if (_focused && FeedbackText == _textFreeEntry)
-                    Task.Run(async () => { await Task.Delay(100); FeedbackText = string.Empty;  });
+                    Task.Run(async () => { await Task.Delay(100); Device.BeginInvokeOnMainThread(() => FeedbackText = string.Empty);  });
             }
         }
 
@@ -327,7 +327,8 @@ namespace CyviTec.Feedback.ViewModels
         {
             try
             {
-                _imageAsByte = ByteArraysHelpers.ReadToEnd(file.GetStream());
+                using (Stream stream = file.GetStream())
+                    _imageAsByte = ByteArraysHelpers.ReadToEnd(stream);
                 if (_imageAsByte != null)
                 {
                     ImageSource im = ImageSource.FromStream(() => { return new MemoryStream(_imageAsByte); });
@@ -368,15 +369,18 @@ namespace CyviTec.Feedback.ViewModels
         /// to enter a specific action.
         /// </summary>
         /// <param name="ex">The ServiceException</param>
-        public override void ActionServiceException(ServiceException ex)
+        public async override void ActionServiceException(ServiceException ex)
         {
+            await ShellViewModel.ShowMessage(await TranslatorManager.GetTranslation("Warning"), ex.Message, "Ok");
         }
 
         /// <summary>
         /// Actions the unhandled behavior when an unhandled exception occured during CallServices.
         /// </summary>
         /// <param name="ex">The ex.</param>
-        public override void ActionUnHandledException(Exception ex)
-        { }
+        public async override void ActionUnHandledException(Exception ex)
+        {
+            await ShellViewModel.ShowMessage(await TranslatorManager.GetTranslation("Warning"), ex.Message, "Ok");
+        }
     }
 }

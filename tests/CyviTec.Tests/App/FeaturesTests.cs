@@ -3,6 +3,7 @@
  * feedback and settings; then the error paths and the Dutch phone these jobs rest on.
  */
 using System;
+using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -69,8 +70,11 @@ namespace CyviTec.Tests.App
             user.WaitFor("Please choose a car park");
             user.Answer("ok");
 
+            int errors = Platform.Errors.Count;
             user.Tap("tap Choose a car park");
+            TypeAndClearSearchAtOnce();   // before the car parks have loaded
             Assert.DoesNotContain("Opéra", user.WaitFor("Groenplaats"));
+            Assert.Equal(errors, Platform.Errors.Count);
             user.Type("Search a car park", "xyz");
             user.WaitFor("No result");
             user.Type("Search a car park", "midi");
@@ -112,8 +116,11 @@ namespace CyviTec.Tests.App
             user.Tap("SAVE MY LOCATION");
             user.WaitFor("Please choose a car park");
             user.Answer("ok");
+            int errors = Platform.Errors.Count;
             user.Tap("CHOOSE A CAR PARK");
+            TypeAndClearSearchAtOnce();   // before the car parks have loaded
             string list = user.WaitFor("Berlin Hauptbahnhof");
+            Assert.Equal(errors, Platform.Errors.Count);
             Assert.True(list.IndexOf("| Grand-Place") < list.IndexOf("| Gare du Midi") && list.IndexOf("| Gare du Midi") < list.IndexOf("| Opéra"));
             user.Tap("| Grand-Place");
             user.Tap("SAVE MY LOCATION");
@@ -162,7 +169,10 @@ namespace CyviTec.Tests.App
             user.Tap("CONFIRM");
             user.WaitFor("Please write your feedback");
             user.Answer("ok");
+            bool offTheUiThread = false;
+            Platform.Invoke(() => ((INotifyPropertyChanged)Platform.CurrentPage.BindingContext).PropertyChanged += (sender, e) => offTheUiThread |= Thread.CurrentThread != Platform.UiThread);
             TypeMessage(user, text);
+            Assert.False(offTheUiThread);   // the placeholder is cleared on the UI thread
             user.Tap("ADD A PICTURE");
             user.Tap("button Choose a picture");
             user.WaitFor("Change the picture");
@@ -231,7 +241,8 @@ namespace CyviTec.Tests.App
         }
 
         /// <summary>
-        /// A failed call leaves the form as it was: no thank-you card, no price card, not busy.
+        /// A failed call leaves the form as it was: no thank-you card, no price card, not busy; the
+        /// feedback page tells why the send failed.
         /// </summary>
         [Fact]
         public void FailedCallsNeitherThankTheUserNorLeaveThePriceSimulatorBusy()
@@ -250,9 +261,15 @@ namespace CyviTec.Tests.App
             user.Type("E-mail", "ann@mail.example");
             TypeMessage(user, "Lost");
             user.Tap("CONFIRM");
-            Idle();
+            user.Answer("ok");   // the reason the send failed
             Assert.DoesNotContain("Thank you", user.Screen);
             Assert.Contains("CONFIRM", user.Screen);
+
+            TalraNixApplication.Container.RegisterInstance(new HttpClient(new Refusing()), new ContainerControlledLifetimeManager());
+            user.Tap("CONFIRM");
+            user.WaitFor("The feedback is refused");   // the server's reason is told
+            user.Answer("ok");
+            Assert.DoesNotContain("Thank you", user.Screen);
         }
 
         /// <summary>
@@ -294,6 +311,26 @@ namespace CyviTec.Tests.App
             protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken) =>
                 throw new HttpRequestException("The server cannot be reached");
         }
+
+        private class Refusing : HttpMessageHandler
+        {
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken) =>
+                Task.FromResult(new HttpResponseMessage { Content = new StringContent("{\"ServiceResultType\":0,\"ServiceException\":{\"ServiceExceptionType\":1,\"ServiceExceptionMessage\":\"The feedback is refused\"}}") });
+        }
+
+        /// <summary>
+        /// Types into the open search and clears it, both at once.
+        /// </summary>
+        private static void TypeAndClearSearchAtOnce() =>
+            Platform.Invoke(() =>
+            {
+                var search = Platform.CurrentPage.Descendants().OfType<Xamarin.Forms.SearchBar>().Single();
+                foreach (string text in new[] { "mi", "" })
+                {
+                    search.Text = text;
+                    search.OnSearchButtonPressed();
+                }
+            });
 
         /// <summary>
         /// The editor clears its placeholder 100 ms after it takes the focus; a user types after that.
