@@ -170,6 +170,7 @@ namespace CyviTec.Tests.Controls
             Assert.Contains("tap Directions", ScreenWhen(screen => screen.Contains("Directions")));
             var item = Platform.Invoke(() => menu.Descendants().OfType<FeedbackButton>().First(button => button.BindingContext is string));
             Assert.Equal((-80.0, 0.0), (item.TranslationX, Math.Round(item.TranslationY, 6)));
+            Platform.WaitIdle();   // a user goes on once the menu has come to rest
 
             Tap("Directions");
             Assert.Equal(new object[] { "Directions" }, chosen);
