@@ -87,8 +87,7 @@ namespace TalraNix.Communication.Classes
                 using (var jsonTextReader = new JsonTextReader(streamReader))
                 {
                     JsonSerializer serializer = new JsonSerializer();
-                    T returnValue = serializer.Deserialize<T>(jsonTextReader);
-                    return returnValue;
+                    return serializer.Deserialize<T>(jsonTextReader);
                 }
             }
         }
@@ -100,7 +99,7 @@ namespace TalraNix.Communication.Classes
             // blocked UI thread could not resume it), so any failure from the async overload
             // reaches the caller wrapped in an AggregateException rather than as the bare typed
             // exception.
-            return Task.Run(() => ExecuteAsync<T>(new HttpExecuteServiceMethod(() => httpExecuteServiceMethod.Invoke()))).Result;
+            return Task.Run(() => ExecuteAsync<T>(httpExecuteServiceMethod)).Result;
         }
 
         protected async Task<T> ExecuteAsync<T>(HttpExecuteServiceMethod httpExecuteServiceMethod)
