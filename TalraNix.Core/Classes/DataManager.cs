@@ -74,8 +74,8 @@ namespace TalraNix.Core.Classes
                 {
                     try
                     {
-                        var isConnected = _persistentDataManager as IConnectedWithPing;
-                        if (isConnected != null && await isConnected.IsConnectedWithPing())
+                        var connectedWithPing = _persistentDataManager as IConnectedWithPing;
+                        if (connectedWithPing != null && await connectedWithPing.IsConnectedWithPing())
                         {
                             Data = await PerformServiceCall();
                         }
