@@ -291,19 +291,18 @@ namespace TalraNix.Infrastructure.Classes
 
 				if (NavigationPage != null)
 				{
-					var nextPage = page;
 					_isPageChanging = true;
 
 					if (!isModal)
 					{
-						await NavigationPage.Navigation.PushAsync(nextPage, animated);
+						await NavigationPage.Navigation.PushAsync(page, animated);
 
 					}
 					else
 					{
 						Application.Current.ModalPushed += Current_ModalPushed;
 						Application.Current.ModalPopped += Current_ModalPopped;
-						await NavigationPage.Navigation.PushModalAsync(nextPage, animated);
+						await NavigationPage.Navigation.PushModalAsync(page, animated);
 					}
 				}
 				else
@@ -371,9 +370,8 @@ namespace TalraNix.Infrastructure.Classes
 					_container.RegisterInstance(parameters);
 
 				GenericPage genericPage = CurrentPage as GenericPage;
-				var nextView = content;
 
-				if (nextView != null)
+				if (content != null)
 				{
 					try
 					{
@@ -385,9 +383,9 @@ namespace TalraNix.Infrastructure.Classes
 								if (genericPageContentView.BindingContext is INavigated viewModel)
 									viewModel.NavigatedFrom();
 							}
-							await genericPage.Navigate(nextView);
+							await genericPage.Navigate(content);
 
-							if (nextView.BindingContext is INavigated model)
+							if (content.BindingContext is INavigated model)
 								model.NavigatedTo(parameters);
 						}
 						else

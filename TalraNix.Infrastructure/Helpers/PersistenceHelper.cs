@@ -33,11 +33,11 @@ namespace TalraNix.Infrastructure.Helpers
 
                     if (fileexist == ExistenceCheckResult.FileExists)
                     {
-                        IFile fileToWriteTo = await folder.GetFileAsync(key + ".txt").ConfigureAwait(false);
+                        IFile fileToRead = await folder.GetFileAsync(key + ".txt").ConfigureAwait(false);
 
-                        if (fileToWriteTo != null)
+                        if (fileToRead != null)
                         {
-                            string jsonContent = await fileToWriteTo.ReadAllTextAsync().ConfigureAwait(false);
+                            string jsonContent = await fileToRead.ReadAllTextAsync().ConfigureAwait(false);
 
                             if (mustDecrypt)
                             {
@@ -76,11 +76,11 @@ namespace TalraNix.Infrastructure.Helpers
                     IFolder folder = await rootFolder.GetFolderAsync("Settings").ConfigureAwait(false);
                     if (File.Exists(PortablePath.Combine(folder.Path, key + ".txt")))
                     {
-                        IFile fileToWriteTo = await folder.GetFileAsync(key + ".txt").ConfigureAwait(false);
+                        IFile fileToRead = await folder.GetFileAsync(key + ".txt").ConfigureAwait(false);
 
-                        if (fileToWriteTo != null)
+                        if (fileToRead != null)
                         {
-                            string jsonContent = await fileToWriteTo.ReadAllTextAsync().ConfigureAwait(false);
+                            string jsonContent = await fileToRead.ReadAllTextAsync().ConfigureAwait(false);
 
                             if (mustDecrypt)
                             {
