@@ -221,8 +221,8 @@ namespace TalraNix.UI.CustomControls
         }
         private async void MainButtonClickEffectAnimation()
         {
-            await _mainButton.ScaleTo(1.2, (uint)_mainButtonScaleAnimationLength / 2);
-            await _mainButton.ScaleTo(1d, ((uint)_mainButtonScaleAnimationLength / 2));
+            await _mainButton.ScaleTo(1.2, _mainButtonScaleAnimationLength / 2);
+            await _mainButton.ScaleTo(1d, _mainButtonScaleAnimationLength / 2);
         }
         /// <summary>
         /// Opening walks items forward, or backward when reversed, and closing walks the opposite

@@ -129,7 +129,7 @@ namespace TalraNix.UI.CustomControls
 
             // A ViewCell template is unwrapped to its View, so a template written for list cells
             // also works here.
-            View view = content as View != null ? content as View : ((ViewCell)content).View;
+            View view = content as View ?? ((ViewCell)content).View;
             view.BindingContext = item;
 
             TapGestureRecognizer tapClick = new TapGestureRecognizer();

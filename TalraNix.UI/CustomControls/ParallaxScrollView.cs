@@ -11,7 +11,7 @@ namespace TalraNix.UI.CustomControls
     {
         public static readonly BindableProperty ParallaxViewProperty = BindableProperty.Create("ParallaxView", typeof(View), typeof(ParallaxScrollView));
 
-        private double height;
+        private double parallaxViewHeight;
 
         public ParallaxScrollView()
             : base()
@@ -37,28 +37,28 @@ namespace TalraNix.UI.CustomControls
 
             // The header height is captured at the first call where the stored value is not yet
             // positive, and is then reused as the base for scaling.
-            if (this.height <= 0)
+            if (this.parallaxViewHeight <= 0)
             {
-                this.height = this.ParallaxView.Height;
+                this.parallaxViewHeight = this.ParallaxView.Height;
             }
 
             // Example: ScrollY 100 gives -(int)40 = -40, so the header rises 40 while the content
             // scrolls 100. ScrollY 0 gives 0, which skips the first branch and, on iOS, yields
             // Scale 1 and TranslationY 0.
-            var newWidthDiff = -(int)((float)this.ScrollY / 2.5f);
+            var offsetY = -(int)((float)this.ScrollY / 2.5f);
 
-            if (newWidthDiff < 0)
+            if (offsetY < 0)
             {
                 this.ParallaxView.Scale = 1;
-                this.ParallaxView.TranslationY = newWidthDiff;
+                this.ParallaxView.TranslationY = offsetY;
             }
             else if (Device.OS == TargetPlatform.iOS)
             {
                 // Example: with height 200 and ScrollY -50, newHeight is 250, Scale becomes 1.25
                 // and TranslationY becomes 25, which enlarges the header while the content is
                 // pulled down.
-                var newHeight = this.height + (this.ScrollY * -1);
-                this.ParallaxView.Scale = newHeight / this.height;
+                var newHeight = this.parallaxViewHeight + (this.ScrollY * -1);
+                this.ParallaxView.Scale = newHeight / this.parallaxViewHeight;
                 this.ParallaxView.TranslationY = -(ScrollY / 2);
             }
             else

@@ -107,9 +107,9 @@ namespace TalraNix.UI.CustomControls
             }
         }
 
-        private static void OnItemsSourcePropertyChanged(BindableObject bindable, IEnumerable value, IEnumerable newValue)
+        private static void OnItemsSourcePropertyChanged(BindableObject bindable, IEnumerable oldValue, IEnumerable newValue)
         {
-            if (value is INotifyCollectionChanged oldSource)
+            if (oldValue is INotifyCollectionChanged oldSource)
                 oldSource.CollectionChanged -= ((PickerExtended)bindable).ItemsSource_CollectionChanged;
             ((PickerExtended)bindable).SubscribeCollectionChange();
         }
@@ -223,7 +223,7 @@ namespace TalraNix.UI.CustomControls
             }
         }
 
-        private static void OnSelectedItemPropertyChanged(BindableObject bindable, object value, object newValue)
+        private static void OnSelectedItemPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             ((PickerExtended)bindable).UpdateSelectedItem();
         }
