@@ -29,18 +29,18 @@ namespace CyviTec.ServiceAgents.Account
         {
             await this.ExecuteWithoutServiceResultAsync<string>(async () =>
             {
-                using (HttpClient _client = new HttpClient())
+                using (HttpClient client = new HttpClient())
                 {
                     string url = ServerSettings.Url("https://subscriptions.example/v1/subscriptions/") + countryCode;
                     // A 15-second timeout applies only to this locally created client.
-                    _client.Timeout = new TimeSpan(0, 0, 15);
+                    client.Timeout = new TimeSpan(0, 0, 15);
                     HttpContent stringContent = new StringContent(JsonConvert.SerializeObject(account));
                     // StringContent defaults to text/plain, so the JSON media type is set
                     // explicitly.
                     stringContent.Headers.ContentType = new MediaTypeWithQualityHeaderValue("application/json");
                     // The raw response message goes back to ExecuteWithoutServiceResultAsync, and
                     // its body is not read here.
-                    return await _client.PostAsync(url, stringContent);
+                    return await client.PostAsync(url, stringContent);
                 }
             });
         }
@@ -66,12 +66,12 @@ namespace CyviTec.ServiceAgents.Account
         {
             await this.ExecuteAsync<string>(async () =>
             {
-                using (HttpClient _client = new HttpClient())
+                using (HttpClient client = new HttpClient())
                 {
                     string url = ServerSettings.Url("https://backend.example/api/") + $"accounts/RemoveFavoriteParking/{accountNumber}/{idParking}";
                     // The DELETE response body is read as a string and returned to ExecuteAsync,
                     // and its status code is not checked here.
-                    return await (await _client.DeleteAsync(url)).Content.ReadAsStringAsync();
+                    return await (await client.DeleteAsync(url)).Content.ReadAsStringAsync();
                 }
             });
         }
