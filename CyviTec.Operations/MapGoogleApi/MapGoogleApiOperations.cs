@@ -28,9 +28,7 @@ namespace CyviTec.Operations.MapGoogleApi
         {
             using (MapGoogleApiServiceAgent agent = new MapGoogleApiServiceAgent(TalraNixApplication.Container.Resolve<HttpClient>()))
             {
-                GoogleMatrixDistance result = await agent.GetMatrixDistance(coords);
-
-                return result;
+                return await agent.GetMatrixDistance(coords);
             }
         }           
     }

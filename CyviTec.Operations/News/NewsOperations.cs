@@ -19,9 +19,9 @@ namespace CyviTec.Operations.News
             }
         }
 
-        public static async Task<IList<DataTransferObjects.DTO.News>> GetNews(string guid, IShellViewModel shel)
+        public static async Task<IList<DataTransferObjects.DTO.News>> GetNews(string guid, IShellViewModel shellViewModel)
         {
-            var parameters = shel.GetApplicationProperty("NewsParametersKey") as Dictionary<object, object>;
+            var parameters = shellViewModel.GetApplicationProperty("NewsParametersKey") as Dictionary<object, object>;
             using (NewsServiceAgent agent = new NewsServiceAgent(TalraNixApplication.Container.Resolve<HttpClient>()))
             {
                  return await agent.GetNews(guid, parameters);
