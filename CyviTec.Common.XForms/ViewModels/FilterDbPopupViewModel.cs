@@ -31,14 +31,14 @@ namespace CyviTec.Common.XForms.ViewModels
         {
             get
             {
-                return new Command(MonAction);
+                return new Command(HidePopUp);
             }
         }
 
         /// <summary>
         /// Encapusation de l'action de la commande
         /// </summary>
-        private void MonAction()
+        private void HidePopUp()
         {
             GenericPage genpage = TalraNixApplication.ShellViewModel.PagesManager.CurrentPage as GenericPage;
 

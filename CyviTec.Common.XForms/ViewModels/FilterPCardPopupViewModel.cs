@@ -36,14 +36,14 @@ namespace CyviTec.Common.XForms.ViewModels
         {
             get
             {
-                return new Command(MonAction);
+                return new Command(HidePopUp);
             }
         }
 
         /// <summary>
         /// Encapusation de l'action de la commande
         /// </summary>
-        private void MonAction()
+        private void HidePopUp()
         {
             GenericPage genpage = TalraNixApplication.ShellViewModel.PagesManager.CurrentPage as GenericPage;
 
@@ -75,7 +75,7 @@ namespace CyviTec.Common.XForms.ViewModels
         {
             _model = new FilterPCardPopUpModel();
 
-            if (ShellViewModel.GetApplicationIdentifier() == 1)
+            if (ShellViewModel.GetApplicationIdentifier() == ApplicationIdentifier.Miritor)
             {
                 (Model as FilterPCardPopUpModel).Title = await TranslatorManager.GetTranslation("PopupFilterPcardTitleConti");
                 (Model as FilterPCardPopUpModel).Content = await TranslatorManager.GetTranslation("PopupFilterPcardContentConti");

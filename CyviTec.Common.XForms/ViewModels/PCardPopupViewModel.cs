@@ -56,8 +56,7 @@ namespace CyviTec.Common.XForms.ViewModels
             ShellViewModel.GetApplicationProperty("Country");
 
             ScreenSizeService = DependencyService.Get<IScreenSizeService>();
-            Size mysize = ScreenSizeService.GetScreenSize();
-            TranslationY = mysize.Height;
+            TranslationY = ScreenSizeService.GetScreenSize().Height;
         }
 
         #endregion
