@@ -1,7 +1,7 @@
 /*
  * Starts the app in a terminal: the phone head of this machine starts it, and the console renderer
  * shows its pages and takes the user's commands from standard input (typed or piped).
- * Usage: dotnet run --project 021_CyviTecHost [-- app-link]
+ * Usage: dotnet run --project CyviTec.Host [-- app-link]
  */
 using System;
 using System.Linq;
