@@ -470,8 +470,7 @@ namespace CyviTec.Account.ViewModels
 
                         if (_customer.individualCustomerInfo.dateOfBirth != null)
                         {
-                            var datetime = DateTime.Parse(_customer.individualCustomerInfo.dateOfBirth).Date;
-                            CustomerBirthDate = datetime.ToString("dd/MM/yyyy", DateTimeFormatInfo.InvariantInfo);
+                            CustomerBirthDate = DateTime.Parse(_customer.individualCustomerInfo.dateOfBirth).Date.ToString("dd/MM/yyyy", DateTimeFormatInfo.InvariantInfo);
                         }
                         else
                         {

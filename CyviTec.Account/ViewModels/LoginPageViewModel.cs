@@ -368,9 +368,9 @@ namespace CyviTec.Account.ViewModels
                     }
                     else
                     {
-                        var x = await IxrevoApiOperations.GetInvoices(ClientNumber, PCardNumber, country.ISO, token);
+                        var invoices = await IxrevoApiOperations.GetInvoices(ClientNumber, PCardNumber, country.ISO, token);
 
-                        if (x == null)
+                        if (invoices == null)
                         {
                             await ShellViewModel.ShowMessage(await TranslatorManager.GetTranslation("Warning"), await TranslatorManager.GetTranslation("wrongInformations"), "Ok");
                             return;

@@ -100,11 +100,11 @@ namespace CyviTec.Account.ViewModels
                     }
                     else
                     {
-                        string w = await TranslatorManager.GetTranslation("Warning");
-                        string nl = await TranslatorManager.GetTranslation("needLogged");
-                        string l = await TranslatorManager.GetTranslation("later");
+                        string warningTitle = await TranslatorManager.GetTranslation("Warning");
+                        string needLoggedMessage = await TranslatorManager.GetTranslation("needLogged");
+                        string later = await TranslatorManager.GetTranslation("later");
 
-                        await ShellViewModel.ShowOkCancelDialog(w, nl, "Ok", l, () =>
+                        await ShellViewModel.ShowOkCancelDialog(warningTitle, needLoggedMessage, "Ok", later, () =>
                         {
                             var np = new NavigationParameters();
                             np.Parameters.Add("LoginRedirectKey", "RedirectToFavoriteParkings");

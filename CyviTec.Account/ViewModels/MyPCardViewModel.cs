@@ -625,12 +625,9 @@ namespace CyviTec.Account.ViewModels
                 {
                     foreach (Service service in transaction.paidServices)
                     {
-                        var dateTransaction = Convert.ToDateTime(transaction.datePayment);
-                        service.DateTransactionText = dateTransaction.ToString("dd/MM/yyyy");
-                        var dateStart = Convert.ToDateTime(service.dateStart);
-                        service.dateStart = dateStart.ToString("dd/MM/yyyy HH:mm");
-                        var dateEnd = Convert.ToDateTime(service.dateEnd);
-                        service.dateEnd = dateEnd.ToString("dd/MM/yyyy HH:mm");
+                        service.DateTransactionText = Convert.ToDateTime(transaction.datePayment).ToString("dd/MM/yyyy");
+                        service.dateStart = Convert.ToDateTime(service.dateStart).ToString("dd/MM/yyyy HH:mm");
+                        service.dateEnd = Convert.ToDateTime(service.dateEnd).ToString("dd/MM/yyyy HH:mm");
 
                         switch (transaction.status)
                         {
@@ -719,8 +716,7 @@ namespace CyviTec.Account.ViewModels
                     if (isFirstCall)
                     {
                         i++;
-                        DateTime dt = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
-                        StartDate = dt.AddMonths(-i);
+                        StartDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1).AddMonths(-i);
                     }
                     TotalDebit = 0;
 

@@ -36,7 +36,7 @@ namespace CyviTec.Account.ViewModels
         {
             var country = ShellViewModel.GetApplicationProperty("Country") as CyviTec.DataTransferObjects.DTO.Country;
             if (country != null) {
-                if (ShellViewModel.GetApplicationIdentifier() == 1) {
+                if (ShellViewModel.GetApplicationIdentifier() == ApplicationIdentifier.Miritor) {
                     WebViewSource = "https://www.subscribe-de.example/p-card";
                 } else {
                     switch (country.ISO) {
@@ -44,9 +44,9 @@ namespace CyviTec.Account.ViewModels
                             WebViewSource = "https://www.subscribe-at.example/at/";
                             break;
                         case "BE":
-                            if (TranslatorManager.GetLanguage() == 2) {
+                            if (TranslatorManager.GetLanguage() == (int)Common.Language.FR) {
                                 WebViewSource = "https://www.subscribe-be.example/subscribe/fr/";
-                            } else if (TranslatorManager.GetLanguage() == 1) {
+                            } else if (TranslatorManager.GetLanguage() == (int)Common.Language.NL) {
                                 WebViewSource = "https://www.subscribe-be.example/subscribe/nl/";
                             } else {
                                 WebViewSource = "https://www.subscribe-be.example/subscribe/en/";

@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 using TalraNix.Infrastructure.Interfaces;
 using TalraNix.UI.Converters;
@@ -357,12 +356,12 @@ namespace CyviTec.Account.Views
 
         private static string Translate(string key)
         {
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private static string TranslateUpperCase(string key)
         {
-            return (string)((IMarkupExtension)new TranslateUpperCaseExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateUpperCaseExtension { Text = key }.ProvideValue(null);
         }
 
         private static ExtendedLabel CreateBoldLabel(string text, Color textColor, double fontSize)

@@ -1,5 +1,6 @@
 using System;
 using CyviTec.Account.ViewModels;
+using CyviTec.Common.XForms.Constants;
 using TalraNix.Infrastructure.Interfaces;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -33,14 +34,14 @@ namespace CyviTec.Account.Views
             Grid.SetColumn(BoxSelected, 1);
 
             LabelPrivate.TextColor = Color.White;
-            LabelBusiness.TextColor = Color.FromHex("#003975");
+            LabelBusiness.TextColor = ColorConstants.RegalBlue;
         }
 
         private void ViewModel_SwitchToPrivateEvent(object sender, EventArgs e)
         {
             Grid.SetColumn(BoxSelected, 0);
             
-            LabelPrivate.TextColor = Color.FromHex("#003975");
+            LabelPrivate.TextColor = ColorConstants.RegalBlue;
             LabelBusiness.TextColor = Color.White;
         }
     }

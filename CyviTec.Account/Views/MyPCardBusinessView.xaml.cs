@@ -8,11 +8,11 @@ namespace CyviTec.Account.Views
         public MyPCardBusinessView()
         {
             InitializeComponent();
-            InvoicesList.ItemSelected += TransactionsList_ItemSelected;
+            InvoicesList.ItemSelected += InvoicesList_ItemSelected;
         }
 
 
-        private void TransactionsList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        private void InvoicesList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
             (sender as ListView).SelectedItem = null;
         }
