@@ -234,19 +234,19 @@ namespace CyviTec.Feedback.ViewModels
 
             await CallAuthorizedService(async () =>
             {
-                var f = new FeedBack();
-                f.Text = FeedbackText;
-                f.Image = new FeedBackImage { Name = "FeedbackPicture.jpg", Bytes = _imageAsByte };
-                f.Email = Email;
+                var feedback = new FeedBack();
+                feedback.Text = FeedbackText;
+                feedback.Image = new FeedBackImage { Name = "FeedbackPicture.jpg", Bytes = _imageAsByte };
+                feedback.Email = Email;
 
-                var c = ShellViewModel.GetApplicationProperty("Country") as Country;
-                if (c != null)
+                var country = ShellViewModel.GetApplicationProperty("Country") as Country;
+                if (country != null)
                 {
-                    f.Iso = c.ISO;
+                    feedback.Iso = country.ISO;
 
                 }
 
-                await FeedBackOperations.SendFeedback(f);
+                await FeedBackOperations.SendFeedback(feedback);
 
                 if (SendFeedbackExecuted != null)
                 {

@@ -82,12 +82,12 @@ namespace CyviTec.Feedback.Views
                     this.popupGrid.IsVisible = true;
                     Animation storyboard = new Animation();
 
-                    Animation a1 = new Animation((d) =>
+                    Animation bgAnimation = new Animation((d) =>
                     {
                         this.mainGrid.Opacity = d;
                     }, this.mainGrid.Opacity, 0.6, Easing.CubicOut);
 
-                    Animation a3 = new Animation((d) =>
+                    Animation translationAnimation = new Animation((d) =>
                     {
                         this.AddMediaPopup.TranslationY = d;
 
@@ -95,8 +95,8 @@ namespace CyviTec.Feedback.Views
                     this.AddMediaPopup.TranslationY,
                     0, Easing.CubicOut);
 
-                    storyboard.Add(0, 1, a1);
-                    storyboard.Add(0, 1, a3);
+                    storyboard.Add(0, 1, bgAnimation);
+                    storyboard.Add(0, 1, translationAnimation);
 
                     Device.BeginInvokeOnMainThread(() =>
                     {
@@ -113,20 +113,20 @@ namespace CyviTec.Feedback.Views
                 {
                     Animation storyboard = new Animation();
 
-                    Animation a1 = new Animation((d) =>
+                    Animation bgAnimation = new Animation((d) =>
                     {
                         this.mainGrid.Opacity = d;
                     }, this.mainGrid.Opacity, 0, Easing.CubicIn);
 
-                    Animation a3 = new Animation((d) =>
+                    Animation translationAnimation = new Animation((d) =>
                     {
                         this.AddMediaPopup.TranslationY = d;
                     },
                     this.AddMediaPopup.TranslationY,
                     1080, Easing.CubicIn);
 
-                    storyboard.Add(0, 1, a1);
-                    storyboard.Add(0, 1, a3);
+                    storyboard.Add(0, 1, bgAnimation);
+                    storyboard.Add(0, 1, translationAnimation);
 
                     Device.BeginInvokeOnMainThread(() =>
                     {
