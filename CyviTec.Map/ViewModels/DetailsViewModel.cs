@@ -16,7 +16,7 @@ namespace CyviTec.Map.ViewModels
     {
         public event EventHandler DetailsNavigationRequest;
 
-        public new ITrackingService TrackingService { get => base.TrackingService ?? null; }
+        public new ITrackingService TrackingService { get => base.TrackingService; }
 
         private bool _isLoadingDetailParking;
 

@@ -554,7 +554,7 @@ namespace CyviTec.Map.ViewModels
         /// <summary>
         /// The app was opened by a link with a P-card number: it is kept and its QR code shown.
         /// </summary>
-        public async void DeepkinkEventRaised(object sender, EventArgs e)
+        public async void DeepLinkEventRaised(object sender, EventArgs e)
         {
             ((IQRViewModel)ShellViewModel).QrEventRaised = false;
             string pcardNumber = ContextHelper.DeepLinkData?.PCardNumber;

@@ -16,8 +16,8 @@ namespace CyviTec.Map.ViewModels
     {
 
         #region SERVICES
-        public IMapboxService MapboxService => DependencyService.Get<IMapboxService>() ?? null;
-        public new ITrackingService TrackingService => base.TrackingService ?? null;
+        public IMapboxService MapboxService => DependencyService.Get<IMapboxService>();
+        public new ITrackingService TrackingService => base.TrackingService;
         #endregion
 
         #region LOCATIONS

@@ -27,6 +27,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Xamarin.Forms.Xaml;
+using ApplicationIdentifier = TalraNix.Infrastructure.Classes.ApplicationIdentifier;
 using IViewModel = TalraNix.Infrastructure.Interfaces.IViewModel;
 using ImageButton = TalraNix.UI.UserControls.ImageButton;
 
@@ -41,7 +42,7 @@ namespace CyviTec.Map.Views
         private TKCustomMapExtended _mapView;
 
         /// <summary>
-        /// Map rprompt when using the map with the default values ​​at the start (before having geoloc values ​​and pins)
+        /// Map region when using the map with the default values at the start (before having geoloc values and pins)
         /// </summary>
         private MapSpan _initMapSpan;
 
@@ -123,7 +124,7 @@ namespace CyviTec.Map.Views
             _firstLaunch = true;
 
             #region Code to choose regards to application identifier        
-            if (viewModel.ShellViewModel.GetApplicationIdentifier() == 1) //Miritor
+            if (viewModel.ShellViewModel.GetApplicationIdentifier() == ApplicationIdentifier.Miritor)
             {
                 RightButtonsBackground.HeightRequest = 54 * 4 + 20; // 54 button height * 4 + 20
                 RightButtonsBackground.Source = "roundedbutton_conti.png";
@@ -353,12 +354,12 @@ namespace CyviTec.Map.Views
         void ViewModel_HidePopupNews(object sender, EventArgs e)
         {
             Animation storyboard = new Animation();
-            var rightank = new Animation(d => popupNews.TranslationY = d, popupNews.TranslationY, (ViewModel as MainPageViewModel).YTranslationNewsPopup, Easing.CubicOut);
-            var opacityTank = new Animation(a => BackgroundPopupNews.BackgroundColor = Color.FromHsla(0, 0, 0, a), 0.8, 0, Easing.CubicOut);
+            var translateAnimation = new Animation(d => popupNews.TranslationY = d, popupNews.TranslationY, (ViewModel as MainPageViewModel).YTranslationNewsPopup, Easing.CubicOut);
+            var backgroundAnimation = new Animation(a => BackgroundPopupNews.BackgroundColor = Color.FromHsla(0, 0, 0, a), 0.8, 0, Easing.CubicOut);
 
             // fade the background first, then slide the popup
-            storyboard.Add(0, 0.3, opacityTank);
-            storyboard.Add(0.3, 1, rightank);
+            storyboard.Add(0, 0.3, backgroundAnimation);
+            storyboard.Add(0.3, 1, translateAnimation);
 
             Device.BeginInvokeOnMainThread(() =>
             {
@@ -433,12 +434,12 @@ namespace CyviTec.Map.Views
                 //check if app open with Qr code
                 if (((IQRViewModel)mainPageVM.ShellViewModel).QrEventRaised)
                 {
-                    mainPageVM.DeepkinkEventRaised(this, null);
+                    mainPageVM.DeepLinkEventRaised(this, null);
                 }
                 #endregion
             });
 
-            _mapView.MapLongPressCommand = new Command<Position>((pin) =>
+            _mapView.MapLongPressCommand = new Command<Position>((pressedPosition) =>
             {
                 this.CloseParkingResumeEventExecute(null, null);
             });
@@ -463,12 +464,11 @@ namespace CyviTec.Map.Views
             TimeSpan timeNow = new TimeSpan(System.DateTime.Now.Hour, System.DateTime.Now.Minute, System.DateTime.Now.Second);
 
             //manage user position
-            var scrollPosQuery = e.Value;
-            if (scrollPosQuery != default(Position))
+            var position = e.Value;
+            if (position != default(Position))
             {
-                Position positionUser = scrollPosQuery;
                 MainPageViewModel mainPageVM = ViewModel as MainPageViewModel;
-                mainPageVM.UserPosition = PositionMapper.Map(positionUser);
+                mainPageVM.UserPosition = PositionMapper.Map(position);
                 mainPageVM.ShellViewModel.SetApplicationProperty("UserPosition", mainPageVM.UserPosition);
 
                 //if our fist launch, center map on user position
@@ -499,7 +499,7 @@ namespace CyviTec.Map.Views
             #region CODE TO USE ACCORDING TO APPLICATION IDENTIFIER
             if (parking.countryField != null && !string.IsNullOrEmpty(parking.countryField.codeField) && (parking.countryField.codeField.Equals("DE") || parking.countryField.codeField.Equals("AT")))
             {
-                if (ViewModel.ShellViewModel.GetApplicationIdentifier() == 1) //Miritor
+                if (ViewModel.ShellViewModel.GetApplicationIdentifier() == ApplicationIdentifier.Miritor)
                 {
                     if (parking.AcceptPCard)
                     {
@@ -534,7 +534,7 @@ namespace CyviTec.Map.Views
             if (parking.idField == saveLocationParkingId)
             {
                 #region CODE TO USE ACCORDING TO APPLICATION IDENTIFIER
-                if (ViewModel.ShellViewModel.GetApplicationIdentifier() == 1 && parking.countryField != null && !string.IsNullOrEmpty(parking.countryField.codeField) && (parking.countryField.codeField.Equals("DE") || parking.countryField.codeField.Equals("AT")))
+                if (ViewModel.ShellViewModel.GetApplicationIdentifier() == ApplicationIdentifier.Miritor && parking.countryField != null && !string.IsNullOrEmpty(parking.countryField.codeField) && (parking.countryField.codeField.Equals("DE") || parking.countryField.codeField.Equals("AT")))
                 {
                     if (parking.AcceptPCard)
                     {
@@ -592,7 +592,7 @@ namespace CyviTec.Map.Views
             //Hold the parkings to display on the map
             ObservableCollection<Parking> parkingsSelected = (ViewModel as MainPageViewModel).ParkingList;
             //Hold the pins to display on the map
-            ObservableCollection<CustomMapPin> _customsPins = new ObservableCollection<CustomMapPin>();
+            ObservableCollection<CustomMapPin> customPins = new ObservableCollection<CustomMapPin>();
             string idParkingSavePosition = "";
             //Check if there is a save location parking in DB.
             if ((ViewModel as MainPageViewModel).SavedCarLocation != null)
@@ -615,10 +615,10 @@ namespace CyviTec.Map.Views
                         ShowCallout = false,
                         Anchor = new Point(0.5, 1),
                     };
-                    _customsPins.Add(customPin);
+                    customPins.Add(customPin);
                 }
             }
-            this._customsPins = new ObservableCollection<CustomMapPin>(_customsPins);
+            this._customsPins = new ObservableCollection<CustomMapPin>(customPins);
             _mapView.CustomPins = this._customsPins;
 
             //Need to show searchControl again in case it has been hidden with no result.
@@ -718,7 +718,7 @@ namespace CyviTec.Map.Views
         /// <summary>
         /// Executed when Pin seleceted from TK Map.
         /// </summary>
-        /// <param name="e">The <see cref="CustomMapPin"/> instance containing the event data.</param>
+        /// <param name="pinSelected">The <see cref="CustomMapPin"/> instance containing the event data.</param>
         void Map_PinSelected(CustomMapPin pinSelected)
         {
             MainPageViewModel vmMainPage = ViewModel as MainPageViewModel;
@@ -815,7 +815,7 @@ namespace CyviTec.Map.Views
         }
 
         /// <summary>
-        /// Set Paring for the textfield udpate ith parkingselectedCopy and con parkingselectedCopy
+        /// Fills the car park resume with the fields of parkingselectedCopy and, if asked, gives its pin the selected icon
         /// </summary>
         /// <param name="parkingselectedCopy"></param>
         private void SetResumeFieldParking(CustomMapPin pinSelected, Parking parkingselectedCopy, bool changeParkingSelectedIcon)
@@ -829,11 +829,11 @@ namespace CyviTec.Map.Views
                 if (changeParkingSelectedIcon)
                 {
                     #region CODE TO USE ACCORDING TO APPLICATION IDENTIFIER
-                    if (vmMainPage.ShellViewModel.GetApplicationIdentifier() == 1 && parkingselectedCopy.countryField != null && !string.IsNullOrEmpty(parkingselectedCopy.countryField.codeField) && !parkingselectedCopy.countryField.codeField.Equals("DE") && !parkingselectedCopy.countryField.codeField.Equals("AT")) //Ixrevo parking
+                    if (vmMainPage.ShellViewModel.GetApplicationIdentifier() == ApplicationIdentifier.Miritor && parkingselectedCopy.countryField != null && !string.IsNullOrEmpty(parkingselectedCopy.countryField.codeField) && !parkingselectedCopy.countryField.codeField.Equals("DE") && !parkingselectedCopy.countryField.codeField.Equals("AT")) //Ixrevo parking
                     {
                         pinSelected.Image = pinSelected.Image.ToString().Contains("pcard") ? "parkingpinSelectedIxrevo_pcard.png" : "parkingpinSelectedIxrevo.png";
                     }
-                    else if (vmMainPage.ShellViewModel.GetApplicationIdentifier() == 1) //Miritor parking
+                    else if (vmMainPage.ShellViewModel.GetApplicationIdentifier() == ApplicationIdentifier.Miritor) //Miritor parking
                     {
                         if (pinSelected.Image.ToString().Contains("pcard"))
                         {
@@ -921,7 +921,7 @@ namespace CyviTec.Map.Views
         {
             MainPageViewModel vmMainPage = ViewModel as MainPageViewModel;
             SearchResult poiSelected = (SearchResult)sender;
-            Position userPosition = new Position(0.0, 0.0);
+            Position mapCenter = new Position(0.0, 0.0);
 
             if (poiSelected != null)
             {
@@ -949,13 +949,13 @@ namespace CyviTec.Map.Views
 
                     SetResumeFieldParking(pinselected, parkingselectedCopy, true);
                     //Move to current climits then zoom
-                    userPosition = new Position(parkingSelected.latFieldAsDouble, parkingSelected.lonFieldAsDouble);
-                    MoveMapToPosition(userPosition, true, 0.8);
+                    mapCenter = new Position(parkingSelected.latFieldAsDouble, parkingSelected.lonFieldAsDouble);
+                    MoveMapToPosition(mapCenter, true, 0.8);
                     ShowParkingResume();
                 }
                 else if (poiSelected.GetType() == typeof(PointOfInterest))
                 {
-                    if(vmMainPage.ShellViewModel.GetApplicationIdentifier() == 1)
+                    if(vmMainPage.ShellViewModel.GetApplicationIdentifier() == ApplicationIdentifier.Miritor)
                     {
                         vmMainPage.Model.HideRoutesTranslationY = 305;
                     }
@@ -977,10 +977,8 @@ namespace CyviTec.Map.Views
 
                     Position positionParking = new Position(_closestParking.latFieldAsDouble, _closestParking.lonFieldAsDouble);
 
-                    //User posisition for map center: get middle bewteen POI and closest Parking
-                    Position positionCenter = new Position((positionPointOfInterest.Latitude + positionParking.Latitude) / 2, (positionPointOfInterest.Longitude + positionParking.Longitude) / 2);
-
-                    userPosition = new Position(positionCenter.Latitude, positionCenter.Longitude);
+                    //Map center: the middle between POI and closest Parking
+                    mapCenter = new Position((positionPointOfInterest.Latitude + positionParking.Latitude) / 2, (positionPointOfInterest.Longitude + positionParking.Longitude) / 2);
                     //Distance between parking point & POI + offset
                     double dist = (DistanceHelper.CalculateDistanceInKm(positionPointOfInterest.Latitude, positionPointOfInterest.Longitude, positionParking.Latitude, positionParking.Longitude)) * 0.9;
 
@@ -992,7 +990,7 @@ namespace CyviTec.Map.Views
                     //Add routes on map
                     SetRouteOnMap(new Position(positionParking.Latitude, positionParking.Longitude), new Position(positionPointOfInterest.Latitude, positionPointOfInterest.Longitude));
                     //Move to current climits then zoom
-                    MoveMapToPosition(userPosition, true, dist);
+                    MoveMapToPosition(mapCenter, true, dist);
                 }
             }
         }
@@ -1011,7 +1009,7 @@ namespace CyviTec.Map.Views
         /// <summary>
         /// Adds the poi pin on map.
         /// </summary>
-        /// <param name="positionPointOfInterest">The position point of interest.</param>
+        /// <param name="poiSelected">The point of interest.</param>
         void AddPoiPinOnMap(PointOfInterest poiSelected)
         {
             if (Math.Abs(poiSelected.geometry.location.lat) > 0)
@@ -1019,7 +1017,7 @@ namespace CyviTec.Map.Views
                 CustomMapPin customPin = new CustomMapPin
                 {
                     Position = new Position(poiSelected.geometry.location.lat, poiSelected.geometry.location.lng),
-                    Title = ((SearchResult)poiSelected).Name,
+                    Title = poiSelected.Name,
                     Subtitle = poiSelected.formatted_address,
                     Image = "pinpoi.png",
                     ID = "ID_POI"
@@ -1261,7 +1259,7 @@ namespace CyviTec.Map.Views
             vmMainPage.FilterPinsEvent += FilterPinsEventExecute;
             //QR
             vmMainPage.ShowQrEvent += ShowQrEventExecute;
-            ((IQRViewModel)vmMainPage.ShellViewModel).ShowQrEvent += vmMainPage.DeepkinkEventRaised; 
+            ((IQRViewModel)vmMainPage.ShellViewModel).ShowQrEvent += vmMainPage.DeepLinkEventRaised; 
             vmMainPage.HideQrEvent += HideQrEventExecute;
 
             #endregion
@@ -1312,7 +1310,7 @@ namespace CyviTec.Map.Views
             vmMainPage.FilterPinsEvent -= FilterPinsEventExecute;
             vmMainPage.ShowQrEvent -= ShowQrEventExecute;
             vmMainPage.HideQrEvent -= HideQrEventExecute;
-            ((IQRViewModel)vmMainPage.ShellViewModel).ShowQrEvent -= vmMainPage.DeepkinkEventRaised;
+            ((IQRViewModel)vmMainPage.ShellViewModel).ShowQrEvent -= vmMainPage.DeepLinkEventRaised;
             #endregion
 
             base.OnDisappearing();
