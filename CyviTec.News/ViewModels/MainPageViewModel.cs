@@ -63,8 +63,7 @@ namespace CyviTec.News.ViewModels
             this.Title = "MyModule Main Page";
             ixrevoNews = "ixrevoNews";
 
-            global::Xamarin.Forms.Size screenSize = DependencyService.Get<IScreenSizeService>().GetScreenSize();
-            WidthScreen = screenSize.Width;
+            WidthScreen = DependencyService.Get<IScreenSizeService>().GetScreenSize().Width;
         }
 
 
@@ -98,7 +97,7 @@ namespace CyviTec.News.ViewModels
                     //Пересчитываем высоту картинки для листа новостей
                     foreach (var item in result)
                     {
-                        item.Height = (((WidthScreen - 20) / (item.Ratio == 0 ? 1 : item.Ratio)));
+                        item.Height = (WidthScreen - 20) / (item.Ratio == 0 ? 1 : item.Ratio);
                     }
 
                     NewsList = new ObservableCollection<DataTransferObjects.DTO.News>(result);
