@@ -460,7 +460,7 @@ namespace CyviTec.PriceSimulator.ViewModels
             {
                 var userPosition = (Position)ShellViewModel.GetApplicationProperty("UserPosition");
 
-                ParkingPropertiesHelper.AddParkingProperties(parkingFromDataManager.ToList(), userPosition, ShellViewModel.GetApplicationIdentifier() == 1);
+                ParkingPropertiesHelper.AddParkingProperties(parkingFromDataManager.ToList(), userPosition, ShellViewModel.GetApplicationIdentifier() == ApplicationIdentifier.Miritor);
 
                 IEnumerable<Parking> parkingWithPCardList = parkingFromDataManager.Where(x => x.countryField.codeField == "BE");
                 parkingWithPCardList = parkingWithPCardList.OrderBy(p => p.DistanceParkingAsDouble).ToList();
