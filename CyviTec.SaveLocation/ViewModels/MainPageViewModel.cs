@@ -243,7 +243,7 @@ namespace CyviTec.SaveLocation.ViewModels
             Size screenSize = ScreenSizeService.GetScreenSize();
             HeightScreen = screenSize.Height;
 
-            if (TranslatorManager.GetLanguage() == 5)
+            if (TranslatorManager.GetLanguage() == (int)CyviTec.Common.Language.PL)
             {
                 InsertSpotNumberFontSize = 12;
             }
@@ -328,7 +328,7 @@ namespace CyviTec.SaveLocation.ViewModels
                 var location = (Position)ShellViewModel.GetApplicationProperty("UserPosition");
 
                 ParkingPropertiesHelper.AddParkingProperties(parkings.ToList(), location,
-                    ShellViewModel.GetApplicationIdentifier() == 1);
+                    ShellViewModel.GetApplicationIdentifier() == ApplicationIdentifier.Miritor);
                 parkings = parkings.OrderBy(p => p.DistanceParkingAsDouble).ToList();
 
                 ParkingList = new ObservableCollection<Parking>(parkings);
@@ -393,16 +393,16 @@ namespace CyviTec.SaveLocation.ViewModels
                     if (!string.IsNullOrEmpty(parking.nameField) || (parking.cityField != null && !string.IsNullOrEmpty(parking.cityField.nameField)))
                     {
                         string nameToCheck = (parking.nameField ?? string.Empty).ToLower();
-                        string citytToCheck = string.Empty;
+                        string cityToCheck = string.Empty;
 
                         if (parking.cityField != null && parking.cityField.nameField != null)
                         {
-                            citytToCheck = parking.cityField.nameField.ToLower();
+                            cityToCheck = parking.cityField.nameField.ToLower();
                         }
 
                         string textToSearch = text.ToLower().Trim();
 
-                        if (nameToCheck.Contains(textToSearch) || (!string.IsNullOrEmpty(citytToCheck) && citytToCheck.Contains(textToSearch)))
+                        if (nameToCheck.Contains(textToSearch) || (!string.IsNullOrEmpty(cityToCheck) && cityToCheck.Contains(textToSearch)))
                         {
                             if (!listTemp.Contains(parking))
                             {
@@ -446,8 +446,8 @@ namespace CyviTec.SaveLocation.ViewModels
         {
             if (_fromEditCarLocation)
             {
-                var currentPage = ((VisualElement)ShellViewModel.PagesManager.NavigationPage).Navigation.NavigationStack[((VisualElement)ShellViewModel.PagesManager.NavigationPage).Navigation.NavigationStack.Count - 1];
-                ((VisualElement)ShellViewModel.PagesManager.NavigationPage).Navigation.RemovePage(currentPage);
+                var currentPage = ShellViewModel.PagesManager.NavigationPage.Navigation.NavigationStack[ShellViewModel.PagesManager.NavigationPage.Navigation.NavigationStack.Count - 1];
+                ShellViewModel.PagesManager.NavigationPage.Navigation.RemovePage(currentPage);
                 ShellViewModel.PagesManager.Pages.Remove(currentPage);
             }
 
@@ -462,8 +462,8 @@ namespace CyviTec.SaveLocation.ViewModels
         {
             if (_fromEditCarLocation)
             {
-                var currentPage = ((VisualElement)ShellViewModel.PagesManager.NavigationPage).Navigation.NavigationStack[((VisualElement)ShellViewModel.PagesManager.NavigationPage).Navigation.NavigationStack.Count - 1];
-                ((VisualElement)ShellViewModel.PagesManager.NavigationPage).Navigation.RemovePage(currentPage);
+                var currentPage = ShellViewModel.PagesManager.NavigationPage.Navigation.NavigationStack[ShellViewModel.PagesManager.NavigationPage.Navigation.NavigationStack.Count - 1];
+                ShellViewModel.PagesManager.NavigationPage.Navigation.RemovePage(currentPage);
                 ShellViewModel.PagesManager.Pages.Remove(currentPage);
             }
 

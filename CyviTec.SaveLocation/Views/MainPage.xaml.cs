@@ -5,6 +5,7 @@ using Xamarin.Forms.Xaml;
 using CyviTec.Common.Services;
 using CyviTec.Common.XForms.Helpers;
 using CyviTec.SaveLocation.ViewModels;
+using TalraNix.Infrastructure.Classes;
 
 namespace CyviTec.SaveLocation.Views
 {
@@ -62,7 +63,7 @@ namespace CyviTec.SaveLocation.Views
         {
 
 
-            if (ViewModel.ShellViewModel.GetApplicationIdentifier() == 1 || ((ViewModel as MainPageViewModel)?.SelectedParking != null && !string.IsNullOrEmpty((ViewModel as MainPageViewModel).SelectedParking.countryField.codeField) && ((ViewModel as MainPageViewModel).SelectedParking.countryField.codeField.Equals("DE") || (ViewModel as MainPageViewModel).SelectedParking.countryField.codeField.Equals("AT"))))
+            if (ViewModel.ShellViewModel.GetApplicationIdentifier() == ApplicationIdentifier.Miritor || ((ViewModel as MainPageViewModel)?.SelectedParking != null && !string.IsNullOrEmpty((ViewModel as MainPageViewModel).SelectedParking.countryField.codeField) && ((ViewModel as MainPageViewModel).SelectedParking.countryField.codeField.Equals("DE") || (ViewModel as MainPageViewModel).SelectedParking.countryField.codeField.Equals("AT"))))
             {
                 Animation storyboardMiritor = new Animation();
 
@@ -105,7 +106,7 @@ namespace CyviTec.SaveLocation.Views
         private void ViewModel_OpenPictoControl(object sender, EventArgs e)
         {
 
-            if (ViewModel.ShellViewModel.GetApplicationIdentifier() == 1 || ((ViewModel as MainPageViewModel)?.SelectedParking != null && !string.IsNullOrEmpty((ViewModel as MainPageViewModel).SelectedParking.countryField.codeField) && ((ViewModel as MainPageViewModel).SelectedParking.countryField.codeField.Equals("DE") || (ViewModel as MainPageViewModel).SelectedParking.countryField.codeField.Equals("AT"))))
+            if (ViewModel.ShellViewModel.GetApplicationIdentifier() == ApplicationIdentifier.Miritor || ((ViewModel as MainPageViewModel)?.SelectedParking != null && !string.IsNullOrEmpty((ViewModel as MainPageViewModel).SelectedParking.countryField.codeField) && ((ViewModel as MainPageViewModel).SelectedParking.countryField.codeField.Equals("DE") || (ViewModel as MainPageViewModel).SelectedParking.countryField.codeField.Equals("AT"))))
             {
                 Animation storyboard = new Animation();
 
