@@ -557,10 +557,10 @@ namespace CyviTec.PriceSimulator.ViewModels
 
             SelectedParkingText = await TranslatorManager.GetTranslation("selectParking");
             ArrivalDate = DateTime.Now;
-            DepartureDate = DateTime.Now;
+            DepartureDate = DateTime.Now.AddHours(1);
 
             ArrivalTime = new TimeSpan(DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
-            DepartureTime = new TimeSpan(DateTime.Now.Hour + 1, DateTime.Now.Minute, DateTime.Now.Second);
+            DepartureTime = new TimeSpan(DateTime.Now.AddHours(1).Hour, DateTime.Now.Minute, DateTime.Now.Second);
 
             ArrivalDateStr = (await TranslatorManager.GetTranslation("select")).ToUpper();
             ArrivalTimeStr = (await TranslatorManager.GetTranslation("arrival")).ToUpper();
