@@ -93,14 +93,14 @@ namespace CyviTec.Settings.ViewModels
         private void LoadLanguagesList()
         {
             var languages = new List<Language>();
-            languages.Add(new Language() { Name = "Deutsch", Id = 3 });
-            languages.Add(new Language() { Name = "English", Id = 0 });
-            languages.Add(new Language() { Name = "Español", Id = 6 });
-            languages.Add(new Language() { Name = "Français",Id = 2 });
-            languages.Add(new Language() { Name = "Italiano", Id = 4 });
-            languages.Add(new Language() { Name = "Nederlands", Id = 1 });
-            languages.Add(new Language() { Name = "Polski", Id = 5 });
-            languages.Add(new Language() { Name = "Română", Id = 8 });
+            languages.Add(new Language() { Name = "Deutsch", Id = (int)CyviTec.Common.Language.DE });
+            languages.Add(new Language() { Name = "English", Id = (int)CyviTec.Common.Language.EN });
+            languages.Add(new Language() { Name = "Español", Id = (int)CyviTec.Common.Language.ES });
+            languages.Add(new Language() { Name = "Français",Id = (int)CyviTec.Common.Language.FR });
+            languages.Add(new Language() { Name = "Italiano", Id = (int)CyviTec.Common.Language.IT });
+            languages.Add(new Language() { Name = "Nederlands", Id = (int)CyviTec.Common.Language.NL });
+            languages.Add(new Language() { Name = "Polski", Id = (int)CyviTec.Common.Language.PL });
+            languages.Add(new Language() { Name = "Română", Id = (int)CyviTec.Common.Language.RO });
 
             LanguagesList = new ObservableCollection<Language>(languages);
         }

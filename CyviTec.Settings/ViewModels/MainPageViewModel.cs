@@ -110,7 +110,7 @@ namespace CyviTec.Settings.ViewModels
         {
         }
 
-        public void NavigatedTo(NavigationParameters navigationfParameters)
+        public void NavigatedTo(NavigationParameters navigationParameters)
         {
         }
 

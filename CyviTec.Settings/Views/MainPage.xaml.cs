@@ -18,7 +18,7 @@ namespace CyviTec.Settings.Views {
 
         public MainPage(MainPageViewModel viewModel) {
             NavigationPage.SetHasNavigationBar(this, false);
-            DependencyService.Get<IFireBaseAnalyticsService>().RegisterScreen(nameof(CyviTec.Settings), typeof(MainPage).FullName);
+            DependencyService.Get<IFireBaseAnalyticsService>().RegisterScreen("Settings", typeof(MainPage).FullName);
             this.InitializeComponent();
             this.ViewModel = viewModel;
         }
