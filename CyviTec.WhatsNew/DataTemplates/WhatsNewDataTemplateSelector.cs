@@ -21,17 +21,17 @@ namespace CyviTec.WhatsNew.DataTemplates
 			if (item == null)
 				return null;
 
-			var view = item as MainPageViewModel.CardItem;
+			var card = item as MainPageViewModel.CardItem;
 
-			if (view.IsWelcomeCard)
+			if (card.IsWelcomeCard)
 			{
 				return templateWelcome;
 			}
-			if (view.IsImageTopCard)
+			if (card.IsImageTopCard)
 			{
 				return templateImageTop;
 			}
-			if (view.IsStandardCard)
+			if (card.IsStandardCard)
 			{
 				return templateStandard;
 			}

@@ -160,7 +160,7 @@ namespace CyviTec.WhatsNew.ViewModels
 
 			var mainCardsList = new List<CardItem>();
 
-			if (ShellViewModel.GetApplicationIdentifier() == (int)ApplicationIdentifier.LPDPA
+			if (ShellViewModel.GetApplicationIdentifier() == ApplicationIdentifier.LPDPA
 				|| (country != null && (country.ISO != null && (country.ISO.Equals("DE") || country.ISO.Equals("AU")))))
 			{
 				mainCardsList.Add(new CardItem()
