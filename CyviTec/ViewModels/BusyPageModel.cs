@@ -87,7 +87,7 @@ namespace CyviTec.ViewModels
                 //check token validity
                 try
                 {
-                    ((IToken)ShellViewModel).RefreshTokenAsync();
+                    ShellViewModel.RefreshTokenAsync();
 
                     //go to main page
                     ShellViewModel.SetRootPage(new NavigationPage(ShellViewModel.Container.Resolve<MasterDetail>()));

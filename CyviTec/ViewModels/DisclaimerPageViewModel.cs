@@ -85,9 +85,9 @@ namespace CyviTec.ViewModels
                 switch (country.ISO)
                 {
                     case "BE":
-                        if(language == 2)
+                        if(language == (int)Common.Language.FR)
                             DisclaimerWebViewUrl = "http://www.operator-be.example/fr-BE/Disclaimer/";
-                        else if (language == 1)
+                        else if (language == (int)Common.Language.NL)
                             DisclaimerWebViewUrl = "http://www.operator-be.example/nl-BE/Disclaimer/";
                         else
                             DisclaimerWebViewUrl = "http://www.operator-be.example/en/Disclaimer/";
@@ -97,24 +97,24 @@ namespace CyviTec.ViewModels
                         break;
                     case "DE":
                         if (_isPrivacyPolicy)
-                            if(language == 3)
+                            if(language == (int)Common.Language.DE)
                                 DisclaimerWebViewUrl = "https://www.operator-de.example/de-DE/datenschutz/";
                             else
                                 DisclaimerWebViewUrl = "https://www.operator-de.example/en/datenschutz/";
                         else
-                            if (language == 3)
+                            if (language == (int)Common.Language.DE)
                                 DisclaimerWebViewUrl = "https://www.operator-de.example/de-DE/impressum/";
                             else
                                 DisclaimerWebViewUrl = "https://www.operator-de.example/en/impressum/";
                         break;
                     case "AU":
                         if (_isPrivacyPolicy)
-                            if(language == 3)
+                            if(language == (int)Common.Language.DE)
                                 DisclaimerWebViewUrl = "http://www.operator-at.example/de-AT/datenschutz/";
                             else
                                 DisclaimerWebViewUrl = "http://www.operator-at.example/en/datenschutz/";
                         else
-                            if(language == 3)
+                            if(language == (int)Common.Language.DE)
                                 DisclaimerWebViewUrl = "http://www.operator-at.example/de-AT/impressum/";
                             else
                                 DisclaimerWebViewUrl = "http://www.operator-at.example/en/impressum/";

@@ -66,7 +66,7 @@ namespace CyviTec.ViewModels
                 }
                 Facilities = new ObservableCollection<Facility>(listF);
             
-                if(ShellViewModel.GetApplicationIdentifier() == (int)ApplicationIdentifier.VALVABEX)
+                if(ShellViewModel.GetApplicationIdentifier() == ApplicationIdentifier.VALVABEX)
                 {
                     ObservableCollection<FilterModel> services = new ObservableCollection<FilterModel>();
                     foreach (Facility f in Facilities) {
@@ -136,7 +136,7 @@ namespace CyviTec.ViewModels
         void ConfirmCommandExecute()
         {
             NavigationParameters navigationParameters = new NavigationParameters();
-            if (ShellViewModel.GetApplicationIdentifier() == (int)ApplicationIdentifier.VALVABEX)
+            if (ShellViewModel.GetApplicationIdentifier() == ApplicationIdentifier.VALVABEX)
             {
                 var selectedFacilities = Services.Where(se => se.IsActive)
                                                     .Select(se => se.Id)
@@ -149,8 +149,7 @@ namespace CyviTec.ViewModels
             }
             else
             {
-                var selectedFacilities = new List<Facility>();
-                selectedFacilities = Facilities.Where(f => f.IsChecked).ToList();
+                var selectedFacilities = Facilities.Where(f => f.IsChecked).ToList();
                 navigationParameters.Parameters.Add("SelectedFacilities", selectedFacilities);
             }
             ShellViewModel.NavigateToPrevious(false, navigationParameters);
@@ -194,7 +193,7 @@ namespace CyviTec.ViewModels
             
             _parkingManager = Container.Resolve<DataManager<IList<Parking>>>();
             SetFacilities();
-            if(ShellViewModel.GetApplicationIdentifier() == (int)ApplicationIdentifier.VALVABEX)
+            if(ShellViewModel.GetApplicationIdentifier() == ApplicationIdentifier.VALVABEX)
             {
                 SetPaymentMethods();
             }

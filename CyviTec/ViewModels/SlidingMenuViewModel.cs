@@ -296,7 +296,7 @@ namespace CyviTec.ViewModels
             {
                 if (country.ISO != null)
                 {
-                    if ((langage == 3 || langage == 0) && (country.ISO.Equals("DE") || country.ISO.Equals("AU")))
+                    if ((langage == (int)Common.Language.DE || langage == (int)Common.Language.EN) && (country.ISO.Equals("DE") || country.ISO.Equals("AU")))
                     {
                         DisclaimerText = (await TranslatorManager.GetTranslation("imprint")).ToUpper();
                         PrivacyPolicyText = (await TranslatorManager.GetTranslation(TranslationKeys.dataProtection)).ToUpper();

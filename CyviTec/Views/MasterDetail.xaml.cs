@@ -30,16 +30,16 @@ namespace CyviTec.Views
 
 
             this.Master = container.Resolve<SlidingMenu>();
-            this.Detail = container.Resolve<CyviTec.Map.Views.MainPage>() as Page;
+            this.Detail = container.Resolve<CyviTec.Map.Views.MainPage>();
             _container = container;
-            (shellViewModel as MyShellViewModel).TranslationReady += ViewModel_ShowAddMediaPopUpExecuted;
+            (shellViewModel as MyShellViewModel).TranslationReady += ShellViewModel_TranslationReady;
         }
 
         /// <summary>
         /// Resolving a fresh SlidingMenu replaces the old instance, so the menu is built again once
         /// translations are available.
         /// </summary>
-        void ViewModel_ShowAddMediaPopUpExecuted(object sender, System.EventArgs e)
+        void ShellViewModel_TranslationReady(object sender, System.EventArgs e)
         {
             this.Master = _container.Resolve<SlidingMenu>();
         }
