@@ -1,5 +1,5 @@
 /*
- * Example of the TalraNix.UI controls (019) that the app does not use, as a caller's user meets them
+ * Example of the TalraNix.UI controls that the app does not use, as a caller's user meets them
  * in the console renderer of the platform stand-in. The main page is a MasterDetailPageExtended: its
  * menu (a ContentPageExtended) lists WpMenuItems in a ListViewExtended, its detail is a GenericPage
  * in a NavigationPageExtended, and a PagesManager pushes and pops the GenericPage's content views.

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the CarouselView.FormsPlugin package, which no registry serves: only the members the
- * What's new page (013) and the map page (006) use. CarouselViewControl is Xamarin.Forms 5's
+ * What's new page (CyviTec.WhatsNew) and the map page (CyviTec.Map) use. CarouselViewControl is Xamarin.Forms 5's
  * CarouselView (items built from ItemTemplate, which may be a DataTemplateSelector; Position is the
  * item shown) with the plugin's page-indicator settings kept as bindable values and its
  * SetCurrentPage, which moves to another item.

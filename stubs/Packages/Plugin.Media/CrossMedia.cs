@@ -1,6 +1,6 @@
 /*
  * Stand-in for the Xam.Plugin.Media package, which no registry serves: only the members the
- * feedback page (005) calls. This machine has no camera and no photo album: the image file named by
+ * feedback page (CyviTec.Feedback) calls. This machine has no camera and no photo album: the image file named by
  * the environment variable CYVITEC_PHOTO stands for both the photo the user picks and the one the
  * user takes. When the variable is unset or names no existing file, the user is taken to have
  * cancelled, and the calls return null as the package does.

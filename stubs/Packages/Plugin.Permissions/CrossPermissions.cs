@@ -1,6 +1,6 @@
 /*
  * Stand-in for the Plugin.Permissions package, which no registry serves: the permission kinds the
- * feedback page (005) asks for and the check and request that TalraNix's PermissionHelper makes.
+ * feedback page (CyviTec.Feedback) asks for and the check and request that TalraNix's PermissionHelper makes.
  * A permission is unknown until it has been requested; the request is answered as the user would
  * by the environment variable CYVITEC_PERMISSIONS ("denied" refuses every permission, anything
  * else or unset grants it), and the answer is kept for later checks, as a device does.

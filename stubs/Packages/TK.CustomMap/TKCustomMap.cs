@@ -1,6 +1,6 @@
 /*
  * Stand-in for the TK.CustomMap package, which no registry serves: only the members the map page
- * (006), TKCustomMapExtended (017) and the Android clustering library (018) use. The map control
+ * (CyviTec.Map), TKCustomMapExtended (TalraNix.Map.CustomControls) and the Android clustering library (TalraNix.Map.Android) use. The map control
  * keeps its pins, selected pin, centre, routes and commands as bindable values and draws nothing.
  * SelectPin, LongPress and ChangeUserLocation stand for a user's touch and the device's GPS, so
  * that a console renderer or a test can raise what a platform renderer would.

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the Xamarin.Forms.Maps package, which no registry serves: only the members the map
- * module (006), TalraNix.Map.CustomControls (017) and the price simulator and saved location view
+ * module (CyviTec.Map), TalraNix.Map.CustomControls and the price simulator and saved location view
  * models use. Positions, distances and spans are plain values; Map is a view that keeps the region
  * it shows and draws nothing.
  */

@@ -1,5 +1,5 @@
 /*
- * The P-card account (002) used as a user uses it: sign-in (private and business), password reset,
+ * The P-card account (CyviTec.Account) used as a user uses it: sign-in (private and business), password reset,
  * subscription page, My P-card activity, My account, password and customer data changes,
  * favourite car parks, the partner build's web page and the silent re-login after a 401.
  * Contracts BE100002-4 of the seed are these tests' own; what a test changes on BE100001 it restores.

@@ -1,5 +1,5 @@
 /*
- * The map home page (006) used as a user uses it: the car parks' pins around the user, a car park's
+ * The map home page (CyviTec.Map) used as a user uses it: the car parks' pins around the user, a car park's
  * resume, the search of car parks and places with the route, the filters, favourites, directions,
  * the saved car's green pin, the news pop-up, the P-card QR of an app link and the Details page.
  * What a test changes on the server (favourites of BE100001) it restores.

@@ -1,5 +1,5 @@
 /*
- * The rules the TalraNix.UI controls (019) rest on, through the controls on a page of the platform
+ * The rules the TalraNix.UI controls rest on, through the controls on a page of the platform
  * stand-in, used as a user does in the console renderer: a repeater follows its bound list, a picker
  * shows the list it is given and keeps its choice in step, a circular menu with one item opens and
  * closes, a toggle button gets its own background back, and a GenericPage goes back through its

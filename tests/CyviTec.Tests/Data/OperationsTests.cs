@@ -1,5 +1,5 @@
 /*
- * The data jobs through the operations (008) as the app calls them, against the back-end stand-in:
+ * The data jobs through the operations (CyviTec.Operations) as the app calls them, against the back-end stand-in:
  * its answers, the rules it applies, and the error paths the callers rely on.
  */
 using System;

@@ -1,5 +1,5 @@
 /*
- * The Android clustering library (018) on the Android stand-in: the markers and cluster badges
+ * The Android clustering library (TalraNix.Map.Android) on the Android stand-in: the markers and cluster badges
  * ClusterRenderer draws for pins, the item/marker pair it raises, and the marker taps
  * ClusterManagerExtended consumes and raises.
  */
