@@ -556,11 +556,12 @@ namespace CyviTec.PriceSimulator.ViewModels
             Title = "MyModule Main Page";
 
             SelectedParkingText = await TranslatorManager.GetTranslation("selectParking");
+            var departure = DateTime.Now.AddHours(1);
             ArrivalDate = DateTime.Now;
-            DepartureDate = DateTime.Now.AddHours(1);
+            DepartureDate = departure;
 
             ArrivalTime = new TimeSpan(DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
-            DepartureTime = new TimeSpan(DateTime.Now.AddHours(1).Hour, DateTime.Now.Minute, DateTime.Now.Second);
+            DepartureTime = new TimeSpan(departure.Hour, departure.Minute, departure.Second);
 
             ArrivalDateStr = (await TranslatorManager.GetTranslation("select")).ToUpper();
             ArrivalTimeStr = (await TranslatorManager.GetTranslation("arrival")).ToUpper();
