@@ -356,12 +356,14 @@ namespace CyviTec.Tests.App
             (User.Shell.GetApplicationProperty("FavoriteParkingsList") as ObservableCollection<Parking>)?.Select(p => p.nameField).ToArray();
 
         /// <summary>
-        /// Picks the start and end dates on My P-card (the first and second date pickers).
+        /// Picks the start and end dates on My P-card (the first and second date pickers), the second once
+        /// the list has reloaded for the first, as a user sees it do.
         /// </summary>
         private static void Dates(User user, string start, string end)
         {
             var pickers = Regex.Matches(user.WaitFor("] date "), @"\[(\d+)\] date ").Select(m => m.Groups[1].Value).ToList();
             user.Do($"date {pickers[0]} {start}");
+            WaitUntil(() => !User.Shell.IsBusy, "the reload");
             user.Do($"date {pickers[1]} {end}");
         }
 
