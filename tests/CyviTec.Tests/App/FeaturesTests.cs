@@ -337,7 +337,6 @@ namespace CyviTec.Tests.App
         /// </summary>
         private static void TypeMessage(User user, string text)
         {
-            // The page clears its placeholder a moment after the editor takes the focus; a user waits for it.
             user.Tap("editor ");
             user.WaitFor("editor \"\"");
             user.Type("editor ", text);
