@@ -170,7 +170,9 @@ namespace CyviTec.Tests.Controls
             Assert.Contains("tap Directions", ScreenWhen(screen => screen.Contains("Directions")));
             var item = Platform.Invoke(() => menu.Descendants().OfType<FeedbackButton>().First(button => button.BindingContext is string));
             Assert.Equal((-80.0, 0.0), (item.TranslationX, Math.Round(item.TranslationY, 6)));
-            Platform.WaitIdle();   // a user goes on once the menu has come to rest
+            // A user goes on once the menu has come to rest: it counts itself open only a stagger after its items are out.
+            var isOpened = typeof(CircularMenu).GetField("_isOpened", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            ScreenWhen(screen => Platform.Invoke(() => (bool)isOpened.GetValue(menu)));
 
             Tap("Directions");
             Assert.Equal(new object[] { "Directions" }, chosen);
